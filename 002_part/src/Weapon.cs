@@ -389,7 +389,7 @@ public class Weapon : MonoBehaviour
 			}
 			else if (rayHit.collider.GetComponent<Destructive>() != null)
 			{
-				rayHit.collider.GetComponent<Destructive>().TakeDamage(damage);
+				rayHit.collider.GetComponent<Destructive>().TakeDamageSimple(damage);
 				// Spawn the impact effect
 				GameObject obj2;
 				obj2 = Instantiate(impactEffect, rayHit.point, Quaternion.identity);

@@ -1,0 +1,122 @@
+// A plain stand-in for the Unity engine's static services (not the engine): Time, Debug,
+// Application, Cursor, the inspector attributes and RuntimeInitializeOnLoadMethod.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		internal static float frameTime, frameDelta, fixedStepTime;
+		internal static bool inFixedStep;
+		public static float time => inFixedStep ? fixedStepTime : frameTime;
+		public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedTime => fixedStepTime;
+		public static float unscaledDeltaTime { get; internal set; }
+		public static float unscaledTime { get; internal set; }
+		public static float realtimeSinceStartup => unscaledTime;
+		public static float timeSinceLevelLoad => time;
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get; internal set; }
+
+		internal static void Reset()
+		{
+			frameTime = frameDelta = fixedStepTime = unscaledDeltaTime = unscaledTime = 0;
+			inFixedStep = false;
+			timeScale = 1f;
+			frameCount = 0;
+		}
+	}
+
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
+	public static class Debug
+	{
+		static void Write(LogType type, object message)
+		{
+			string text = message?.ToString() ?? "Null";
+			Host.logs.Add((type, text));
+			Console.WriteLine(type == LogType.Log ? text : "[" + type + "] " + text);
+		}
+		public static void Log(object message) => Write(LogType.Log, message);
+		public static void Log(object message, Object context) => Write(LogType.Log, message);
+		public static void LogWarning(object message) => Write(LogType.Warning, message);
+		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
+		public static void LogError(object message) => Write(LogType.Error, message);
+		public static void LogError(object message, Object context) => Write(LogType.Error, message);
+		public static void LogException(Exception exception) => Write(LogType.Exception, exception);
+		public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception);
+		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+		public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
+		public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
+		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
+		public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }
+	}
+
+	public static class Application
+	{
+		// The setting UNITY_PERSISTENT_DATA_PATH points it at a folder of this machine.
+		static string dataPath;
+		public static string persistentDataPath
+		{
+			get => dataPath ??= Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")
+				?? Path.Combine(Path.GetTempPath(), "game-persistent-data");
+			set => dataPath = value;
+		}
+		public static bool isEditor => false;
+		public static bool isPlaying => true;
+		public static int targetFrameRate { get; set; } = -1;
+		public static void Quit() => Debug.Log("Application.Quit");
+	}
+
+	public enum CursorLockMode { None, Locked, Confined }
+
+	public static class Cursor
+	{
+		public static CursorLockMode lockState { get; set; }
+		public static bool visible { get; set; } = true;
+	}
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBaseAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute
+	{
+		public string fileName { get; set; }
+		public string menuName { get; set; }
+		public int order { get; set; }
+	}
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DefaultExecutionOrder : Attribute
+	{
+		public DefaultExecutionOrder(int order) { this.order = order; }
+		public int order { get; }
+	}
+	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
+	{
+		public RuntimeInitializeOnLoadMethodAttribute() { }
+		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
+	}
+}

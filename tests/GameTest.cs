@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts from an empty scene and leaves one; the builders make the parts most jobs need.</summary>
+public abstract class GameTest : IDisposable
+{
+	protected GameTest() => Host.Reset();
+	public void Dispose() => Host.Reset();
+
+	/// <summary>An object under parent (or at the root) with the given components, waking at once.</summary>
+	protected static GameObject Obj(string name, GameObject parent = null, params Type[] components)
+		=> parent == null ? new GameObject(name, components) : Host.Child(parent, name, components);
+
+	protected static AudioClip[] Clips(int count) => Enumerable.Range(0, count).Select(i => new AudioClip { name = "clip" + i }).ToArray();
+
+	protected static TMP_Text Text(GameObject parent, string name) => Obj(name, parent, typeof(TMP_Text)).GetComponent<TMP_Text>();
+
+	/// <summary>The HUD and level objects the game's code looks up.</summary>
+	protected static GameObject Hud()
+	{
+		var hud = new GameObject("HUD");
+		hud.SetActive(false);
+		var panel = hud.AddComponent<AmmoPanel>();
+		foreach (var f in new[] { "bulletsText", "shellsText", "rocketsText", "energyText", "plasmaText", "fuelText", "voidText" })
+			Host.Set(panel, f, Text(hud, f));
+		var entry = Host.Prefab("LogEntry", typeof(Image));
+		Host.Child(entry, "Label", typeof(TMP_Text));
+		Host.Set(Obj("ItemsLog", hud).AddComponent<ItemsLog>(), "entryPrefab", entry);
+		Obj("Notificator", hud, typeof(TMP_Text), typeof(TextNotificator));
+		var bar = Obj("BossBar", hud).AddComponent<BossBar>();
+		bar.bossBar = Obj("Bar", hud, typeof(Image)).GetComponent<Image>();
+		bar.bossBarBack = Obj("Back", hud, typeof(Image)).GetComponent<Image>();
+		bar.bossText = Text(hud, "BossName");
+		Obj("Level", hud, typeof(LevelExit), typeof(LevelStatsCounter), typeof(Difficulty));
+		Obj("Music", hud, typeof(AudioSource), typeof(BackgroundMusic));
+		Obj("Crosshair", hud, typeof(Image), typeof(Crosshair));
+		Obj("EventSystem", hud, typeof(EventSystem));
+		hud.SetActive(true);
+		return hud;
+	}
+
+	/// <summary>A Player-tagged player with health 100/100, armor 0/100, ammo, keys, lives, and a main camera holding WeaponSwitching.</summary>
+	protected static GameObject PlayerRig(Vector3 position = default)
+	{
+		var player = new GameObject("Player") { tag = "Player" };
+		player.SetActive(false);
+		player.transform.position = position;
+		player.AddComponent<CharacterController>();
+		player.AddComponent<InputManager>();
+		player.AddComponent<PlayerController>();
+		var health = player.AddComponent<HealthSystem>();
+		health.health = health.maxHealth = 100;
+		health.maxArmor = 100;
+		player.AddComponent<KeysSystem>();
+		player.AddComponent<LivesSystem>();
+		var ammo = player.AddComponent<AmmoSystem>();
+		ammo.bulletMax = ammo.shellMax = ammo.rocketsMax = ammo.energyMax = ammo.plasmaMax = ammo.fuelMax = ammo.voidEnergyMax = 100;
+		player.AddComponent<Player>();
+		var cam = Obj("Camera", player, typeof(Camera), typeof(CameraShake), typeof(MouseLook), typeof(AudioSource));
+		cam.tag = "MainCamera";
+		cam.transform.localPosition = new Vector3(0, 1.5f, 0);
+		Obj("Effects", cam, typeof(VisualEffects));
+		Obj("Weapons", cam, typeof(WeaponSwitching));
+		player.SetActive(true);
+		return player;
+	}
+}
