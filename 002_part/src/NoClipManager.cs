@@ -8,9 +8,4 @@ using UnityEngine;
 public class NoClipManager : MonoBehaviour
 {
     public static event Action OnSimpleEvent;
-
-    public static void RaiseEvent()
-    {
-        OnSimpleEvent?.Invoke();
-    }
 }

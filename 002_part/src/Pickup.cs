@@ -407,7 +407,7 @@ public class Pickup : MonoBehaviour
                             other.GetComponentInChildren<WeaponSwitching>().selectedWeapon = 7;
                         }
                     }
-                    other.GetComponentInChildren<AmmoSystem>().AmmoAdd(200, "Flame");
+                    other.GetComponentInChildren<AmmoSystem>().AmmoAdd(200, "Fuel");
                     other.GetComponent<HealthSystem>().StartCoroutine("Pickup");
                     sprite.enabled = false;
                     isPicked = true;

@@ -8,14 +8,16 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		internal static float frameTime, frameDelta, fixedStepTime;
+		// Kept in double so that many small steps add up without drift.
+		internal static double frameTime, fixedStepTime, realTime;
+		internal static float frameDelta;
 		internal static bool inFixedStep;
-		public static float time => inFixedStep ? fixedStepTime : frameTime;
+		public static float time => (float)(inFixedStep ? fixedStepTime : frameTime);
 		public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime => fixedStepTime;
+		public static float fixedTime => (float)fixedStepTime;
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float unscaledTime { get; internal set; }
+		public static float unscaledTime => (float)realTime;
 		public static float realtimeSinceStartup => unscaledTime;
 		public static float timeSinceLevelLoad => time;
 		public static float timeScale { get; set; } = 1f;
@@ -23,7 +25,8 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			frameTime = frameDelta = fixedStepTime = unscaledDeltaTime = unscaledTime = 0;
+			frameTime = fixedStepTime = realTime = 0;
+			frameDelta = unscaledDeltaTime = 0;
 			inFixedStep = false;
 			timeScale = 1f;
 			frameCount = 0;

@@ -18,7 +18,8 @@ namespace UnityEngine
 		public static void StartGame()
 		{
 			try { Assembly.Load("Game"); } catch (System.IO.IOException) { }
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+			var engine = typeof(Host).Assembly.GetName().Name;
+			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == engine)))
 				foreach (var t in SafeTypes(asm))
 					foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 						if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute))) m.Invoke(null, null);
@@ -42,6 +43,10 @@ namespace UnityEngine
 			Cursor.lockState = CursorLockMode.None;
 			Cursor.visible = true;
 			logs.Clear();
+			Physics.Reset();
+			InputSystem.Gamepad.current = null;
+			GUILayout.labels.Clear();
+			GUILayout.clicked = null;
 			OnReset?.Invoke();
 		}
 
@@ -98,11 +103,11 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.unscaledDeltaTime = dt;
-			Time.unscaledTime += dt;
+			Time.realTime += dt;
 			Time.frameDelta = dt * Time.timeScale;
 			Time.frameTime += Time.frameDelta;
 			RunStarts();
-			while (Time.fixedStepTime + Time.fixedDeltaTime <= Time.frameTime + 1e-5f)
+			while (Time.fixedStepTime + Time.fixedDeltaTime <= Time.frameTime + 1e-6)
 			{
 				Time.fixedStepTime += Time.fixedDeltaTime;
 				Time.inFixedStep = true;

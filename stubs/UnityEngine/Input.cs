@@ -14,7 +14,11 @@ namespace UnityEngine.InputSystem
 		public bool enabled { get; private set; }
 		public event Action<CallbackContext> started, performed, canceled;
 
-		public InputAction(string name = null) { this.name = name; }
+		public InputAction(string name = null)
+		{
+			this.name = name;
+			Host.OnReset += Clear;
+		}
 		public void Enable() => enabled = true;
 		public void Disable() => enabled = false;
 
@@ -37,6 +41,14 @@ namespace UnityEngine.InputSystem
 			Raise(canceled, InputActionPhase.Canceled);
 		}
 		public void Set<T>(T newValue) where T : struct => value = newValue;
+
+		// A new scene starts with nothing held and nothing bound (the old scene's objects are gone).
+		void Clear()
+		{
+			value = null;
+			pressFrame = -1;
+			started = performed = canceled = null;
+		}
 
 		void Raise(Action<CallbackContext> callback, InputActionPhase phase)
 		{
