@@ -9,29 +9,21 @@ using Xunit;
 
 public class PlatformTests : GameTest, IDisposable
 {
-	static PlatformTests() => Host.OnReset += GalaxyHost.Reset;
 
 	readonly string dir = Directory.CreateTempSubdirectory("platform").FullName;
 
-	public PlatformTests()
-	{
-		Application.persistentDataPath = dir;
-		Gamepad.current = null;
-		GUILayout.labels.Clear();
-	}
+	public PlatformTests() => Application.persistentDataPath = dir;
 
 	void IDisposable.Dispose()
 	{
 		Dispose();
 		Application.persistentDataPath = null;
-		Gamepad.current = null;
 		Directory.Delete(dir, true);
 	}
 
-	/// <summary>Starts the game as the engine does and runs frames until the platform is ready.</summary>
-	static NikDesktopPlatform Started()
+	/// <summary>Runs frames of the started game until the platform is ready.</summary>
+	static NikDesktopPlatform Ready()
 	{
-		Host.StartGame();
 		for (int i = 0; i < 10 && !NikBehaviour.IsPlatformReady; i++) Host.Frame();
 		Assert.True(NikBehaviour.IsPlatformReady);
 		return (NikDesktopPlatform)NikBehaviour.Platform;
@@ -70,7 +62,7 @@ public class PlatformTests : GameTest, IDisposable
 		Assert.False(File.Exists(Path.Combine(dir, "early.txt")));
 		Assert.Equal(2, Host.Logs.Count(l => l.type == LogType.Warning && l.message.Contains("uninitialized call")));
 
-		var platform = Started();
+		var platform = Ready();
 		platform.WriteFileString("save.txt", "grüße");
 		Assert.Equal("grüße", File.ReadAllText(Path.Combine(dir, "save.txt")));
 		Assert.Equal("grüße", platform.ReadFileString("save.txt"));
@@ -94,17 +86,24 @@ public class PlatformTests : GameTest, IDisposable
 		NikBehaviour.Platform.SetAchievement("ACH_A");
 		Assert.Empty(GalaxyHost.Achievements);
 
-		var platform = Started();
+		var platform = Ready();
 		Assert.Equal(NikAchievementState.Locked, platform.GetAchievement("ACH_A"));
 		platform.SetAchievement("ACH_A");
 		Assert.Equal(NikAchievementState.Unlocked, platform.GetAchievement("ACH_A"));
 		Assert.False(GalaxyHost.Achievements["ACH_A"].Stored);
 		Host.Frame();
 		Assert.True(GalaxyHost.Achievements["ACH_A"].Stored);
+		// One store at a time: an unlock made while one runs goes with the next; a repeated unlock sends nothing.
+		platform.SetAchievement("ACH_C");
+		Host.Frame();
+		Assert.False(GalaxyHost.Achievements["ACH_C"].Stored);
+		Host.Frame();
+		Assert.True(GalaxyHost.Achievements["ACH_C"].Stored);
 		platform.SetAchievement("ACH_A");
+		platform.SetAchievement("ACH_C");
 		Host.Frames(3);
-		Assert.Equal(1, Logged("call StoreStatsAndAchievements"));
-		Assert.Equal(1, Logged("store stats is complete"));
+		Assert.Equal(2, Logged("call StoreStatsAndAchievements"));
+		Assert.Equal(2, Logged("store stats is complete"));
 
 		// The Achievement component, its OnStart wired to its own GetAchievement as in a level.
 		var obj = new GameObject("Trophy");
@@ -122,7 +121,8 @@ public class PlatformTests : GameTest, IDisposable
 	[Fact]
 	public void TheOverlayOpeningOrTheGamepadGoingAwayAsksForOnePause()
 	{
-		var platform = Started();
+		Host.StartGame();
+		var platform = Ready();
 		GalaxyHost.OpenOverlay();
 		Host.Frame();
 		Assert.True(platform.ShouldPause());
@@ -141,10 +141,11 @@ public class PlatformTests : GameTest, IDisposable
 		Host.Run(0.9f);
 		Assert.True(platform.ShouldPause());
 
-		// Unread, the request lapses after a second.
+		// Unread, the request lapses after a second of real time, the game's time stopped or not.
+		Time.timeScale = 0;
 		GalaxyHost.OpenOverlay();
 		Host.Frame();
-		Host.Run(1f);
+		Host.Run(1.1f);
 		Assert.False(platform.ShouldPause());
 		Assert.Equal(1, Logged("Nothing handled shouldPause"));
 	}
@@ -155,7 +156,7 @@ public class PlatformTests : GameTest, IDisposable
 		Host.StartGame();
 		var platform = (NikDesktopPlatform)NikBehaviour.Platform;
 		Assert.False(platform.GalaxySetRichPresence("status", "early"));
-		Started();
+		Ready();
 		Assert.True(platform.GalaxySetRichPresence("status", "In the menu"));
 		Assert.Equal("In the menu", GalaxyHost.RichPresence["status"]);
 		Assert.False(platform.GalaxySetRichPresence("", "x"));
@@ -164,14 +165,19 @@ public class PlatformTests : GameTest, IDisposable
 	[Fact]
 	public void DestroyingThePlatformObjectShutsTheServiceDown()
 	{
-		var platform = Started();
+		Host.StartGame();
+		var platform = Ready();
 		UnityEngine.Object.Destroy(GameObject.Find("Nik Platform Object"));
 		Host.Frame();
 		Assert.True(GalaxyHost.IsShutDown);
 		Assert.False(GalaxyHost.Initialized);
 		Assert.Equal(0, GalaxyHost.ListenerCount);
 		Assert.False(platform.ShouldPause());
+		// Asked for again, the platform is made anew and starts again.
 		Assert.NotSame(platform, NikBehaviour.Platform);
+		Host.Frames(5);
+		Assert.True(NikBehaviour.IsPlatformReady && GalaxyHost.SignedIn);
+		Assert.Equal(5, GalaxyHost.ListenerCount);
 	}
 
 	[Fact]
@@ -182,7 +188,7 @@ public class PlatformTests : GameTest, IDisposable
 		Host.Frame();
 		Assert.Contains("Is platform ready? False", GUILayout.labels);
 		Assert.Contains("Test Achievement State: Unknown", GUILayout.labels);
-		Started();
+		Ready();
 		Host.Frame();
 		Assert.Contains("Test Achievement State: Locked", GUILayout.labels);
 

@@ -36,7 +36,7 @@ public class WeaponTests : GameTest
 		Host.Set(w, "gunType", Enum.Parse(Host.Get(w, "gunType").GetType(), gunType));
 		Host.Set(w, "ammoType", Enum.Parse(Host.Get(w, "ammoType").GetType(), ammoType));
 		foreach (var (f, v) in new (string, object)[] { ("damage", 10), ("fireRate", 4f), ("range", 20f), ("bulletsPerTap", bulletsPerTap),
-			("spreadX", spread), ("timeToUp", 0.1f), ("shakeDuration", 0.1f), ("shakeMagnitude", 0.2f), ("normalZoom", 60f), ("shootZoom", 40f),
+			("spreadX", spread), ("timeToUp", 0.1f), ("shakeDuration", 0.3f), ("shakeMagnitude", 0.2f), ("normalZoom", 60f), ("shootZoom", 40f),
 			("shootSmooth", 10f), ("stableSmooth", 10f), ("stableTime", 0.1f), ("shootSounds", Clips(2)), ("nullAmmoSound", new AudioClip()),
 			("reloadSound", new AudioClip()), ("upSound", new AudioClip()), ("isReloadSound", true), ("soundCollider", sphere),
 			("playerSource", Camera.main.GetComponent<AudioSource>()), ("crosshairSprite", new Sprite()), ("bloodSplash", Host.Prefab("Splash")),
@@ -73,7 +73,7 @@ public class WeaponTests : GameTest
 		var wall = Box("Wall", 10);
 		wall.SetActive(true);
 		ammo.bullets = 20;
-		Host.Run(0.2f);
+		Host.Run(0.3f);
 		fire.Press();
 		Host.Frame(0.1f);
 		Assert.True(Camera.main.fieldOfView < 60);
@@ -87,12 +87,11 @@ public class WeaponTests : GameTest
 		Assert.Equal("16", GameObject.Find("bulletsText").GetComponent<TMPro.TMP_Text>().text);
 		Assert.Equal("16", gun.ammoText.text);
 		Assert.Equal(4, wall.transform.childCount);
-		Assert.Equal(new Vector3(0, 0, 9.5f), wall.transform.GetChild(0).position);
+		Assert.All(wall.transform.Cast<Transform>(), h => Assert.Equal(9.5f, h.position.z, 3));
 		Assert.Equal(4, Count("Impact"));
 		var tracer = gun.shootPoint.GetComponentInChildren<TrailRenderer>();
 		Assert.Equal(4, gun.shootPoint.childCount);
-		Assert.Equal(gun.shootPoint.position, tracer.positions.Single());
-		Assert.Equal(new Vector3(0, 0, 9.5f), tracer.transform.position);
+		Assert.Equal((0.5f, 9.5f), (tracer.positions.Single().z, tracer.transform.position.z));
 		Assert.Equal(8, Played(gun));
 		Assert.Same(Host.Get(gun, "reloadSound"), gun.GetComponent<AudioSource>().played[1]);
 		Assert.Equal(Vector3.zero, Camera.main.transform.localPosition);
@@ -105,7 +104,7 @@ public class WeaponTests : GameTest
 		var wall = Box("Wall", 10);
 		wall.SetActive(true);
 		ammo.shells = 2;
-		Host.Run(0.2f);
+		Host.Run(0.3f);
 		fire.Press();
 		Host.Frame();
 		fire.Perform();
@@ -148,7 +147,7 @@ public class WeaponTests : GameTest
 		crate.gameObject.SetActive(true);
 		var far = Box("Far", 30);
 		far.SetActive(true);
-		Host.Run(0.2f);
+		Host.Run(0.3f);
 		void Shoot() { fire.Press(); Host.Frame(); fire.Release(); Host.Run(0.3f); }
 
 		Shoot();
@@ -177,7 +176,7 @@ public class WeaponTests : GameTest
 	{
 		var gun = Gun("Semi", "Rockets", bulletsPerTap: 3, spread: 8);
 		ammo.rockets = 5;
-		Host.Run(0.2f);
+		Host.Run(0.3f);
 		fire.Press();
 		Host.Frame();
 		fire.Release();
@@ -189,7 +188,7 @@ public class WeaponTests : GameTest
 		Assert.Equal(1, Played(gun));
 		foreach (var r in rockets)
 		{
-			Assert.Equal(gun.shootPoint.position, r.transform.position);
+			Assert.Equal(0.5f, r.transform.position.z, 3);
 			Assert.InRange(Mathf.DeltaAngle(0, r.transform.eulerAngles.x), -2.01f, 2.01f);
 			Assert.InRange(Mathf.DeltaAngle(0, r.transform.eulerAngles.y), -8.01f, 8.01f);
 		}

@@ -44,6 +44,7 @@ namespace UnityEngine
 			Cursor.visible = true;
 			logs.Clear();
 			Physics.Reset();
+			Galaxy.Api.GalaxyHost.Reset();
 			InputSystem.Gamepad.current = null;
 			GUILayout.labels.Clear();
 			GUILayout.clicked = null;
