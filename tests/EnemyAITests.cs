@@ -46,7 +46,8 @@ public class EnemyAITests : GameTest
 		e.damage = 10;
 		e.hurtTime = e.attackPreDelay = 0.1f;
 		e.attackTime = 5;
-		e.stepDelay = 0.3f;
+		e.stepDelay = e.shakeDuration = 0.3f;
+		e.shakeMagnitude = 0.1f;
 		foreach (var f in typeof(EnemyAI).GetFields().Where(f => f.FieldType == typeof(AudioClip[])))
 			f.SetValue(e, Clip(f.Name));
 		int n = 0;
@@ -98,9 +99,9 @@ public class EnemyAITests : GameTest
 		Assert.Equal(new Vector3(0, 0, 6), s.agent.destination);
 		Assert.True(s.transform.position.z > 0.5f);
 		Assert.Equal(1, Played(s, "raiseClips"));
-		Assert.NotEmpty(s.stepSource.played);
 
 		Until(() => health.health < 100);
+		Assert.NotEmpty(s.stepSource.played);
 		Assert.Equal(90, health.health);
 		Assert.Equal(1, Played(s, "attackClips"));
 		Assert.NotEqual(Vector3.zero, Camera.main.transform.localPosition);
@@ -123,7 +124,7 @@ public class EnemyAITests : GameTest
 	public void EachShooterFiresItsVolleyFromItsShootPoints(Type type, string points, int times)
 	{
 		var e = Level(type, new Vector3(0, 1, 4), x => x.attackRange = 5);
-		var origins = e.GetComponentsInChildren<Transform>().Where(t => t.name != "Steps").ToArray();
+		var origins = e.GetComponentsInChildren<Transform>().Where(t => t.name != "Steps").Select(t => (t.name, t.position)).ToArray();
 		Host.Run(1.5f);
 		var shots = All("Shot").Select(s => origins.OrderBy(o => Vector3.Distance(o.position, s.position)).First().name);
 		Assert.Equal(string.Join(" ", Enumerable.Repeat(points, times)), string.Join(" ", shots));

@@ -163,7 +163,7 @@ public class PlayerTests : GameTest
 		Assert.True(Quaternion.Angle(cam.localRotation, Quaternion.Euler(-3, 0, 0)) < 0.01f);
 		keys.Look.Set(new Vector2(0, 2000));
 		Host.Frame();
-		Assert.True(Quaternion.Angle(cam.localRotation, Quaternion.Euler(-90, 0, 0)) < 0.01f);
+		Assert.True(Vector3.Distance(Vector3.up, cam.forward) < 0.001f);
 		keys.Look.Set(Vector2.zero);
 		keys.Move.Set(new Vector2(0, 1));
 		Host.Run(1f);

@@ -80,7 +80,7 @@ public class RangedSoldier : EnemyAI
         agent.enabled = true;
         // Repositioning happens while isAttack is still true, so the next attack cannot start
         // until attackTime has passed.
-        Chasing(FindRandomPosition());
+        StartCoroutine(Chasing(FindRandomPosition()));
         yield return new WaitForSeconds(attackTime);
         isAttack = false;
     }

@@ -82,7 +82,7 @@ public class YOU : EnemyAI
         agent.enabled = true;
         agent.speed = agentSpeed;
         animator.SetBool("Run", true);
-        Chasing(FindRandomPosition());
+        StartCoroutine(Chasing(FindRandomPosition()));
         yield return new WaitForSeconds(attackTime);
         isAttack = false;
     }
