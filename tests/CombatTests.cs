@@ -74,9 +74,9 @@ public class CombatTests : GameTest
 		Host.Frames(4);
 		Assert.Equal(-1f, shot.transform.position.z, 4);
 		Assert.Equal(100, health.health);
-		Assert.Equal(2, Clones("Tail").Length);
 
 		Host.Frame();
+		Assert.Equal(2, Clones("Tail").Length);
 		Assert.Equal(90, health.health);
 		Assert.False(shot);
 		Assert.Single(Object.FindObjectsOfType<Explosion>());
@@ -99,9 +99,10 @@ public class CombatTests : GameTest
 		Assert.Equal(90f, Health(enemy));
 		Assert.True(shot);
 		Host.Frames(2);
-		Assert.Equal(new[] { 90f, 90f }, new[] { Health(enemy), Health(prop) });
+		Assert.Equal(90f, Health(enemy));
 		Assert.True(shot);
 		Host.Frames(2);
+		Assert.Equal(new[] { 90f, 90f }, new[] { Health(enemy), Health(prop) });
 		Assert.False(shot);
 	}
 
@@ -120,11 +121,12 @@ public class CombatTests : GameTest
 
 		Host.Frame();
 		Assert.Equal(80, health.health);
-		Assert.True(Camera.main.transform.localPosition != Vector3.zero);
 		Assert.Equal(new[] { 70f, 100f }, new[] { Health(near), Health(far) });
 		Assert.Equal(4, Clones("Blood").Length);
 		Assert.Same(frames[0], sprite.sprite);
 		Assert.Single(boom.GetComponent<AudioSource>().played);
+		Host.Frame();
+		Assert.True(Camera.main.transform.localPosition != Vector3.zero);
 
 		Host.Run(0.2f);
 		Assert.False(boom.GetComponent<Collider>().enabled);

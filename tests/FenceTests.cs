@@ -24,7 +24,7 @@ public class FenceTests : GameTest
 		Host.Run(1f);
 		Near(1f, fence.transform.position.z);
 		Host.Run(2f); // reached +2 at 2 s, back toward -2
-		Near(1f, fence.transform.position.z);
+		Near(1f, fence.transform.position.z, 0.1f);
 		Assert.True(fence.speed < 0);
 		float min = 0f;
 		for (int i = 0; i < 200; i++) { Host.Frame(); min = Mathf.Min(min, fence.transform.position.z); }

@@ -263,12 +263,17 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal Func<bool> waiting;
 		internal bool fixedWait, done;
+		internal int yieldedAt;
 	}
 
 	/// <summary>Runs coroutines the way the engine does: the first step at once, the rest after each Update.</summary>
 	internal static class Coroutines
 	{
 		internal static readonly List<Coroutine> running = new List<Coroutine>();
+		static int fixedSteps;
+
+		// A coroutine resumes no earlier than the next frame (or fixed step) after the one it yielded in.
+		static int Now(bool fixedStep) => fixedStep ? fixedSteps : Time.frameCount;
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
@@ -288,10 +293,10 @@ namespace UnityEngine
 
 		internal static void Tick(bool fixedStep)
 		{
+			if (fixedStep) fixedSteps++;
 			foreach (var c in running.ToList())
 			{
-				if (c.done) continue;
-				if (c.fixedWait != fixedStep) continue;
+				if (c.done || c.fixedWait != fixedStep || c.yieldedAt == Now(fixedStep)) continue;
 				if (c.waiting != null && !c.waiting()) continue;
 				Advance(c);
 			}
@@ -310,6 +315,7 @@ namespace UnityEngine
 				if (c.done) return;
 				if (!more) { c.stack.Pop(); continue; }
 				object y = top.Current;
+				c.yieldedAt = Now(y is WaitForFixedUpdate);
 				switch (y)
 				{
 					case WaitForSeconds w: { float until = Time.time + w.seconds; c.waiting = () => Time.time >= until; return; }
