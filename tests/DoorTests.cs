@@ -8,13 +8,11 @@ public class DoorTests : GameTest
 	static readonly AudioClip OpenClip = new AudioClip { name = "open" }, Denied = new AudioClip { name = "denied" }, SecretClip = new AudioClip { name = "secret" };
 	GameObject player;
 
-	/// <summary>The HUD as the player's child (so Player finds the notificator) and the player at the origin.</summary>
+	/// <summary>The HUD and the player at the origin.</summary>
 	void Level()
 	{
-		var hud = Hud();
+		Hud();
 		player = PlayerRig();
-		hud.transform.SetParent(player.transform);
-		Player.Instance.textNotificator = hud.GetComponentInChildren<TextNotificator>();
 	}
 
 	/// <summary>A door with its trigger box 3 m ahead, fields set as in the inspector, woken like a scene load.</summary>

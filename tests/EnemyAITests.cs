@@ -238,6 +238,20 @@ public class EnemyAITests : GameTest
 	}
 
 	[Theory]
+	[InlineData(typeof(Flamer), 1)]
+	[InlineData(typeof(Mech), 6)]
+	[InlineData(typeof(RocketTurret), 1)]
+	public void MachinesGoUpInTheirOwnExplosionsWhenTheyDie(Type type, int booms)
+	{
+		var e = Level(type, new Vector3(0, 1, 30));
+		Host.Frame();
+		e.TakeDamage(100);
+		Host.Run(1);
+		Assert.Equal(booms, All("Boom").Length);
+		Assert.True(e.isDead);
+	}
+
+	[Theory]
 	[InlineData(typeof(YOU), 0f, 1.5f)]
 	[InlineData(typeof(BigZombie), 45f, 2f)]
 	public void BossShowsItsBarAndItsDeathFinishesTheLevelInSlowMotion(Type type, float wait, float slow)

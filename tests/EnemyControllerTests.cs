@@ -70,6 +70,16 @@ public class EnemyControllerTests : GameTest
 	}
 
 	[Fact]
+	public void AChasingEnemyStepsWithEachOfItsFootstepClips()
+	{
+		Hud();
+		PlayerRig(new Vector3(0, 0, 9));
+		var e = Foe(Vector3.zero, c => c.footsteps = Clips(2));
+		Host.Run(2f);
+		Assert.Equal(e.footsteps, e.source.played.Where(e.footsteps.Contains).Distinct().OrderBy(c => c.name));
+	}
+
+	[Fact]
 	public void RangedEnemyFiresItsVolleyFromEachShootPositionThenDodgesAndFiresAgain()
 	{
 		Hud();

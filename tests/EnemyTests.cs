@@ -53,7 +53,7 @@ public class EnemyTests : GameTest
 		Assert.True(e.triggered && e.playerIsVisible);
 		Assert.Equal(player.transform.position, e.GetComponent<NavMeshAgent>().destination);
 		Assert.True(e.GetComponent<Animator>().GetBool("Run"));
-		Assert.NotEmpty(e.GetComponentInChildren<AudioSource>().played);
+		Assert.Equal("step", GameObject.Find("Steps").GetComponent<AudioSource>().played[0].name);
 
 		for (int i = 0; i < 150 && player.GetComponent<HealthSystem>().health == 100; i++) Host.Frame();
 		Assert.Equal(90, player.GetComponent<HealthSystem>().health);
@@ -86,7 +86,7 @@ public class EnemyTests : GameTest
 		e.Hurt(30);
 		Assert.True(e.isHurt);
 		Assert.Equal(70, Host.Get(e, "health"));
-		Assert.Single(wall.GetComponentsInChildren<Transform>().Where(t => t.name == "WallBlood(Clone)"));
+		Assert.Single(wall.GetComponentsInChildren<Transform>(), t => t.name == "WallBlood(Clone)");
 		Assert.Equal(new[] { "impact" }, Played(e));
 		Host.Run(0.2f);
 		Assert.Equal(new[] { "impact", "hurt" }, Played(e));

@@ -46,11 +46,12 @@ public abstract class GameTest : IDisposable
 		return hud;
 	}
 
-	/// <summary>A Player-tagged player with health 100/100, armor 0/100, ammo, keys, lives, and a main camera holding WeaponSwitching.</summary>
+	/// <summary>A Player-tagged player with health 100/100, armor 0/100, ammo, keys, lives, a main camera holding WeaponSwitching, and the HUD if there is one.</summary>
 	protected static GameObject PlayerRig(Vector3 position = default)
 	{
 		var player = new GameObject("Player") { tag = "Player" };
 		player.SetActive(false);
+		GameObject.Find("HUD")?.transform.SetParent(player.transform);
 		player.transform.position = position;
 		player.AddComponent<CharacterController>();
 		player.AddComponent<InputManager>();

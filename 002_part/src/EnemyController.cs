@@ -463,7 +463,7 @@ public class EnemyController : MonoBehaviour
 
         if (footsteps != null)
         {
-            AudioClip step = footsteps[Random.Range(0, footsteps.Length - 1)];
+            AudioClip step = footsteps[Random.Range(0, footsteps.Length)];
 
             footstepSource.PlayOneShot(step);
         }
