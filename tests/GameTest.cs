@@ -64,9 +64,10 @@ public abstract class GameTest : IDisposable
 		var ammo = player.AddComponent<AmmoSystem>();
 		ammo.bulletMax = ammo.shellMax = ammo.rocketsMax = ammo.energyMax = ammo.plasmaMax = ammo.fuelMax = ammo.voidEnergyMax = 100;
 		player.AddComponent<Player>();
-		var cam = Obj("Camera", player, typeof(Camera), typeof(CameraShake), typeof(MouseLook), typeof(AudioSource));
+		var head = Obj("Head", player, typeof(MouseLook));
+		head.transform.localPosition = new Vector3(0, 1.5f, 0);
+		var cam = Obj("Camera", head, typeof(Camera), typeof(CameraShake), typeof(AudioSource));
 		cam.tag = "MainCamera";
-		cam.transform.localPosition = new Vector3(0, 1.5f, 0);
 		Obj("Effects", cam, typeof(VisualEffects));
 		Obj("Weapons", cam, typeof(WeaponSwitching));
 		player.SetActive(true);

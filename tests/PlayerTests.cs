@@ -160,7 +160,7 @@ public class PlayerTests : GameTest
 		keys.Look.Set(new Vector2(900, 30));
 		Host.Frame();
 		Assert.Equal(90f, player.transform.eulerAngles.y, 3);
-		Assert.True(Quaternion.Angle(cam.localRotation, Quaternion.Euler(-3, 0, 0)) < 0.01f);
+		Assert.True(Quaternion.Angle(MouseLook.instanse.transform.localRotation, Quaternion.Euler(-3, 0, 0)) < 0.01f);
 		keys.Look.Set(new Vector2(0, 2000));
 		Host.Frame();
 		Assert.True(Vector3.Distance(Vector3.up, cam.forward) < 0.001f);
