@@ -9,14 +9,11 @@ namespace UnityEngine.AI
 	public class NavMeshPath
 	{
 		public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
-		public Vector3[] corners = new Vector3[0];
 	}
 
 	public struct NavMeshHit
 	{
 		public Vector3 position;
-		public Vector3 normal;
-		public float distance;
 		public bool hit;
 	}
 
@@ -30,7 +27,7 @@ namespace UnityEngine.AI
 			float dist = Mathf.Abs(sourcePosition.y);
 			hit = default;
 			if (dist > maxDistance) return false;
-			hit = new NavMeshHit { position = new Vector3(sourcePosition.x, 0f, sourcePosition.z), normal = Vector3.up, distance = dist, hit = true };
+			hit = new NavMeshHit { position = new Vector3(sourcePosition.x, 0f, sourcePosition.z), hit = true };
 			return true;
 		}
 	}
@@ -45,17 +42,6 @@ namespace UnityEngine.AI
 		[field: System.NonSerialized] public bool hasPath { get; private set; }
 		public bool isOnNavMesh => isActiveAndEnabled;
 
-		// Distance left on the plane (at the agent's height), 0 without a path.
-		public float remainingDistance
-		{
-			get
-			{
-				if (!hasPath) return 0f;
-				Vector3 p = transform.position;
-				return (new Vector3(destination.x, p.y, destination.z) - p).magnitude;
-			}
-		}
-
 		// Like the engine, refused (false) by an agent that is disabled or inactive.
 		public bool SetDestination(Vector3 target)
 		{
@@ -67,9 +53,8 @@ namespace UnityEngine.AI
 
 		public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
 		{
-			if (!isOnNavMesh) { path.status = NavMeshPathStatus.PathInvalid; path.corners = new Vector3[0]; return false; }
+			if (!isOnNavMesh) { path.status = NavMeshPathStatus.PathInvalid; return false; }
 			path.status = NavMeshPathStatus.PathComplete;
-			path.corners = new[] { transform.position, targetPosition };
 			return true;
 		}
 

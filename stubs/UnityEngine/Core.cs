@@ -43,12 +43,10 @@ namespace UnityEngine
 		{
 			if (!IsNull(obj)) Scene.pendingDestroy.Add((obj, Time.time + t));
 		}
-		public static void DestroyImmediate(Object obj) => Scene.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) { }
 
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
-		public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			if (typeof(GameObject).IsAssignableFrom(typeof(T)))
@@ -192,8 +190,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public static void print(object message) => Debug.Log(message);
-
 		public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -208,9 +204,6 @@ namespace UnityEngine
 		public void StopAllCoroutines() => Coroutines.Stop(c => c.owner == this);
 
 		public void Invoke(string methodName, float time) => Scene.invokes.Add((this, methodName, Time.time + time));
-		public void CancelInvoke() => Scene.invokes.RemoveAll(i => i.Item1 == this);
-		public void CancelInvoke(string methodName) => Scene.invokes.RemoveAll(i => i.Item1 == this && i.Item2 == methodName);
-		public bool IsInvoking(string methodName) => Scene.invokes.Any(i => i.Item1 == this && i.Item2 == methodName);
 	}
 
 	public class ScriptableObject : Object
@@ -224,45 +217,18 @@ namespace UnityEngine
 	}
 
 	public class YieldInstruction { }
-	public class CustomYieldInstruction : IEnumerator
-	{
-		public virtual bool keepWaiting => false;
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public void Reset() { }
-	}
 	public sealed class WaitForSeconds : YieldInstruction
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal readonly float seconds;
-		public WaitForSecondsRealtime(float time) { seconds = time; }
-	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => !predicate();
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => predicate();
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator root;
-		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal Func<bool> waiting;
-		internal bool fixedWait, done;
+		internal bool done;
 		internal int yieldedAt;
 	}
 
@@ -270,17 +236,12 @@ namespace UnityEngine
 	internal static class Coroutines
 	{
 		internal static readonly List<Coroutine> running = new List<Coroutine>();
-		static int fixedSteps;
-
-		// A coroutine resumes no earlier than the next frame (or fixed step) after the one it yielded in.
-		static int Now(bool fixedStep) => fixedStep ? fixedSteps : Time.frameCount;
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			var c = new Coroutine { owner = owner, root = routine };
 			if (routine == null) { c.done = true; return c; }
 			if (!owner.gameObject.live) { Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!"); c.done = true; return c; }
-			c.stack.Push(routine);
 			running.Add(c);
 			Advance(c);
 			return c;
@@ -291,12 +252,12 @@ namespace UnityEngine
 			foreach (var c in running.Where(c => match(c)).ToList()) { c.done = true; running.Remove(c); }
 		}
 
-		internal static void Tick(bool fixedStep)
+		// A coroutine resumes no earlier than the frame after the one it yielded in.
+		internal static void Tick()
 		{
-			if (fixedStep) fixedSteps++;
 			foreach (var c in running.ToList())
 			{
-				if (c.done || c.fixedWait != fixedStep || c.yieldedAt == Now(fixedStep)) continue;
+				if (c.done || c.yieldedAt == Time.frameCount) continue;
 				if (c.waiting != null && !c.waiting()) continue;
 				Advance(c);
 			}
@@ -305,32 +266,19 @@ namespace UnityEngine
 		static void Advance(Coroutine c)
 		{
 			c.waiting = null;
-			c.fixedWait = false;
-			while (!c.done && c.stack.Count > 0)
+			bool more;
+			try { more = c.root.MoveNext(); }
+			catch (Exception e) { Debug.LogException(e); more = false; }
+			if (c.done) return;
+			if (!more) { c.done = true; running.Remove(c); return; }
+			c.yieldedAt = Time.frameCount;
+			switch (c.root.Current)
 			{
-				var top = c.stack.Peek();
-				bool more;
-				try { more = top.MoveNext(); }
-				catch (Exception e) { Debug.LogException(e); Finish(c); return; }
-				if (c.done) return;
-				if (!more) { c.stack.Pop(); continue; }
-				object y = top.Current;
-				c.yieldedAt = Now(y is WaitForFixedUpdate);
-				switch (y)
-				{
-					case WaitForSeconds w: { float until = Time.time + w.seconds; c.waiting = () => Time.time >= until; return; }
-					case WaitForSecondsRealtime w: { float until = Time.realtimeSinceStartup + w.seconds; c.waiting = () => Time.realtimeSinceStartup >= until; return; }
-					case Coroutine inner: c.waiting = () => inner.done; return;
-					case WaitForFixedUpdate _: c.fixedWait = true; return;
-					case CustomYieldInstruction cy: c.waiting = () => !cy.keepWaiting; return;
-					case IEnumerator nested: { var inner = Start(c.owner, nested); c.waiting = () => inner.done; return; }
-					default: return;
-				}
+				case WaitForSeconds w: { float until = Time.time + w.seconds; c.waiting = () => Time.time >= until; break; }
+				case Coroutine inner: c.waiting = () => inner.done; break;
+				case IEnumerator nested: { var inner = Start(c.owner, nested); c.waiting = () => inner.done; break; }
 			}
-			Finish(c);
 		}
-
-		static void Finish(Coroutine c) { c.done = true; running.Remove(c); }
 	}
 
 	/// <summary>Finds and calls the engine's messages (Awake, Update, OnTriggerEnter...) by name, whatever their access.</summary>

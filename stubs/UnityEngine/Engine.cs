@@ -15,11 +15,7 @@ namespace UnityEngine
 		public static float time => (float)(inFixedStep ? fixedStepTime : frameTime);
 		public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime => (float)fixedStepTime;
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float unscaledTime => (float)realTime;
-		public static float realtimeSinceStartup => unscaledTime;
-		public static float timeSinceLevelLoad => time;
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 
@@ -57,10 +53,6 @@ namespace UnityEngine
 		public static void LogWarningFormat(Object context, string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
 		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
 		public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }
 	}
 
 	public static class Application
@@ -74,9 +66,6 @@ namespace UnityEngine
 			set => dataPath = value;
 		}
 		public static bool isEditor => false;
-		public static bool isPlaying => true;
-		public static int targetFrameRate { get; set; } = -1;
-		public static void Quit() => Debug.Log("Application.Quit");
 	}
 
 	public enum CursorLockMode { None, Locked, Confined }
@@ -84,7 +73,6 @@ namespace UnityEngine
 	public static class Cursor
 	{
 		public static CursorLockMode lockState { get; set; }
-		public static bool visible { get; set; } = true;
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
@@ -95,20 +83,10 @@ namespace UnityEngine
 	public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBaseAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute
-	{
-		public string fileName { get; set; }
-		public string menuName { get; set; }
-		public int order { get; set; }
-	}
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class DefaultExecutionOrder : Attribute
 	{

@@ -41,7 +41,6 @@ namespace UnityEngine
 			Time.Reset();
 			Random.InitState(0);
 			Cursor.lockState = CursorLockMode.None;
-			Cursor.visible = true;
 			logs.Clear();
 			Physics.Reset();
 			Galaxy.Api.GalaxyHost.Reset();
@@ -116,7 +115,6 @@ namespace UnityEngine
 				{
 					Send("FixedUpdate");
 					Physics.Step();
-					Coroutines.Tick(true);
 				}
 				finally { Time.inFixedStep = false; }
 				RunStarts();
@@ -127,7 +125,7 @@ namespace UnityEngine
 				Scene.invokes.Remove(call);
 				if (call.Item1) Messages.Call(call.Item1, call.Item2, null);
 			}
-			Coroutines.Tick(false);
+			Coroutines.Tick();
 			Send("LateUpdate");
 			Send("OnGUI");
 			foreach (var d in Scene.pendingDestroy.Where(d => d.Item2 <= Time.time).ToList())

@@ -24,7 +24,6 @@ namespace UnityEngine.InputSystem
 
 		/// <summary>True only in the frame of a press.</summary>
 		public bool triggered => enabled && pressFrame == Time.frameCount;
-		public bool IsPressed() => enabled && value is float f && f != 0;
 		public T ReadValue<T>() where T : struct => enabled && value is T v ? v : default;
 
 		// The host's side: a press is seen in the next frame.
@@ -67,9 +66,7 @@ namespace UnityEngine.InputSystem
 		}
 	}
 
-	public class InputDevice { }
-
-	public class Gamepad : InputDevice
+	public class Gamepad
 	{
 		/// <summary>The gamepad in use; the host plugs one in or takes it away.</summary>
 		public static Gamepad current { get; set; }

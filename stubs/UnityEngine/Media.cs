@@ -12,14 +12,9 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool mute, loop, playOnAwake = true;
+		public float volume = 1f;
+		public bool mute;
 		[System.NonSerialized] public readonly List<AudioClip> played = new List<AudioClip>();
-		public bool isPlaying { get; private set; }
-		public void Play() { played.Add(clip); isPlaying = true; }
-		public void Stop() => isPlaying = false;
-		public void Pause() => isPlaying = false;
 		public void PlayOneShot(AudioClip c) => played.Add(c);
 		public void PlayOneShot(AudioClip c, float volumeScale) => played.Add(c);
 	}
@@ -34,30 +29,23 @@ namespace UnityEngine
 		public Texture mainTexture;
 		public Material() { }
 		public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
-		public void SetColor(string property, Color value) => color = value;
-		public void SetTexture(string property, Texture value) => mainTexture = value;
 	}
 
 	public class Renderer : Component
 	{
 		public bool enabled = true;
 		public Material material;
-		public Material sharedMaterial { get => material; set => material = value; }
-		public Material[] materials = new Material[0];
 	}
 	public class MeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 	public class TrailRenderer : Renderer
 	{
-		public bool emitting = true;
 		[System.NonSerialized] public readonly List<Vector3> positions = new List<Vector3>();
 		public void AddPosition(Vector3 position) => positions.Add(position);
-		public void Clear() => positions.Clear();
 	}
 	public class LineRenderer : Renderer
 	{
@@ -82,23 +70,12 @@ namespace UnityEngine
 		public string state { get; private set; } = "";
 		public void SetBool(string name, bool value) => parameters[name] = value;
 		public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
-		public void SetFloat(string name, float value) => parameters[name] = value;
-		public void SetInteger(string name, int value) => parameters[name] = value;
 		public void SetTrigger(string name) { parameters[name] = true; triggers.Add(name); }
-		public void ResetTrigger(string name) => parameters[name] = false;
 		public void Play(string stateName) => state = stateName;
-		public void Play(string stateName, int layer) => state = stateName;
-		public void Play(string stateName, int layer, float normalizedTime) => state = stateName;
 		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => state = stateName;
-		public void CrossFade(string stateName, float normalizedTransitionDuration) => state = stateName;
 	}
 
-	public class Animation : Behaviour
-	{
-		public string played { get; private set; }
-		public bool Play() { played = name; return true; }
-		public bool Play(string animation) { played = animation; return true; }
-	}
+	public class Animation : Behaviour { }
 
 	[System.Serializable]
 	public struct Keyframe
@@ -130,8 +107,6 @@ namespace UnityEngine
 	{
 		public static Color color { get; set; }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
 	}
 
 	public static class GUILayout
@@ -149,8 +124,5 @@ namespace UnityEngine
 		}
 		public static void BeginVertical() { }
 		public static void EndVertical() { }
-		public static void BeginHorizontal() { }
-		public static void EndHorizontal() { }
-		public static void Space(float pixels) { }
 	}
 }

@@ -64,47 +64,33 @@ namespace UnityEngine
 		public float height = 2f;
 		public float radius = 0.5f;
 		[field: System.NonSerialized] public Vector3 velocity { get; private set; }
-		[field: System.NonSerialized] public bool isGrounded { get; private set; }
 
 		internal override void Shape(out Vector3 c, out Vector3 half, out float r)
 		{ c = WorldPoint(center); half = WorldHalf(new Vector3(radius, Mathf.Max(height * 0.5f, radius), radius)); r = -1f; }
 
-		// Moves the transform by motion (no collisions). Moving down never takes the bottom below the ground
-		// plane y = 0; isGrounded: the bottom is on that plane after the move.
-		public CollisionFlags Move(Vector3 motion)
+		// Moves the transform by motion (no collisions).
+		public void Move(Vector3 motion)
 		{
-			Vector3 before = transform.position;
-			transform.position = before + motion;
-			Shape(out Vector3 c, out Vector3 half, out float _);
-			float bottom = c.y - half.y;
-			if (motion.y < 0f && bottom < 0f) transform.position += new Vector3(0f, -bottom, 0f);
-			isGrounded = bottom <= 0.01f && motion.y <= 0f;
-			velocity = Time.deltaTime > 0f ? (transform.position - before) / Time.deltaTime : Vector3.zero;
-			return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
+			transform.position += motion;
+			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
 		}
 	}
-
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
 	public class Rigidbody : Component
 	{
 		[field: System.NonSerialized] public Vector3 velocity { get; set; }
-		public float mass = 1f;
-		public bool isKinematic;
-		public bool useGravity = true;
 
-		// Force mode Force over one fixed step: velocity += force / mass * fixedDeltaTime, pointing from the
+		// Force mode Force over one fixed step on a body of mass 1: velocity += force * fixedDeltaTime, pointing from the
 		// centre (lowered by upwardsModifier) to the body, falling off linearly to 0 at explosionRadius.
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f)
 		{
-			if (isKinematic) return;
 			Vector3 to = transform.position - explosionPosition;
 			float dist = to.magnitude;
 			if (explosionRadius > 0f && dist > explosionRadius) return;
 			float falloff = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
 			Vector3 dir = transform.position - (explosionPosition - new Vector3(0f, upwardsModifier, 0f));
 			dir = dir.magnitude > 1e-6f ? dir.normalized : Vector3.up;
-			velocity += dir * (explosionForce * falloff / mass * Time.fixedDeltaTime);
+			velocity += dir * (explosionForce * falloff * Time.fixedDeltaTime);
 		}
 	}
 
@@ -114,7 +100,6 @@ namespace UnityEngine
 		private Vector3 dir;
 		public Vector3 direction { get => dir; set => dir = value.normalized; }
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
-		public Vector3 GetPoint(float distance) => origin + dir * distance;
 	}
 
 	public struct RaycastHit

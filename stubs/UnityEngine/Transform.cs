@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		[System.NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -16,13 +14,10 @@ namespace UnityEngine
 		public Vector3 localScale { get; set; } = Vector3.one;
 
 		public Transform parent { get => parentTransform; set => SetParent(value, true); }
-		public Transform root => parentTransform == null ? this : parentTransform.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 		public Transform Find(string n) => children.Find(c => c.name == n);
-		public bool IsChildOf(Transform p) => this == p || parentTransform != null && parentTransform.IsChildOf(p);
-		public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -53,7 +48,6 @@ namespace UnityEngine
 		}
 		public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
@@ -68,20 +62,9 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
 		}
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
-		public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void Translate(Vector3 translation, Space relativeTo)
-			=> position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			var q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
+		public void Translate(Vector3 translation) => position += TransformDirection(translation);
+		public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 		public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 		public void LookAt(Transform target) => LookAt(target.position);
 		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
@@ -89,10 +72,6 @@ namespace UnityEngine
 		{
 			var dir = worldPosition - position;
 			if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir, worldUp);
-		}
-		public void DetachChildren()
-		{
-			foreach (var c in new List<Transform>(children)) c.SetParent(null);
 		}
 	}
 }

@@ -11,8 +11,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] List<Action> listeners = new List<Action>();
 		public void AddListener(Action call) => (listeners ??= new List<Action>()).Add(call);
-		public void RemoveListener(Action call) => listeners?.Remove(call);
-		public void RemoveAllListeners() => listeners?.Clear();
 		public void Invoke()
 		{
 			foreach (var call in (listeners ?? new List<Action>()).ToArray()) call();
@@ -35,23 +33,21 @@ namespace UnityEngine.UI
 
 	public struct Navigation
 	{
-		public Selectable selectOnUp, selectOnDown, selectOnLeft, selectOnRight;
+		public Selectable selectOnUp, selectOnDown;
 	}
 
 	public class Selectable : Behaviour
 	{
 		public Navigation navigation;
-		public bool interactable = true;
 	}
 
 	public class Button : Selectable
 	{
-		public Events.UnityEvent onClick = new Events.UnityEvent();
 	}
 
 	public class Slider : Selectable
 	{
-		public float value, minValue, maxValue = 1f;
+		public float value;
 	}
 
 	public class Toggle : Selectable
