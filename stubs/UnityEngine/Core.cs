@@ -304,8 +304,7 @@ namespace UnityEngine
 			var args = m.GetParameters().Length == 1 ? new[] { arg } : new object[0];
 			try
 			{
-				var result = m.Invoke(c, args);
-				if (result is IEnumerator e && c is MonoBehaviour mb && (name == "Start" || name.StartsWith("On"))) mb.StartCoroutine(e);
+				m.Invoke(c, args);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 		}
