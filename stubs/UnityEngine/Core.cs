@@ -59,7 +59,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal readonly List<Component> components = new List<Component>();
 		[NonSerialized] internal bool inScene;
-		[NonSerialized] internal bool awoken;
 		[NonSerialized] private bool active = true;
 		[NonSerialized] private Transform ownTransform;
 

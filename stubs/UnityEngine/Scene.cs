@@ -36,7 +36,6 @@ namespace UnityEngine
 		internal static void Activate(GameObject g)
 		{
 			if (!g.live) return;
-			g.awoken = true;
 			foreach (var b in Behaviours(g))
 			{
 				if (b.destroyed || !g.live) continue;
