@@ -6,12 +6,6 @@ using Xunit;
 
 public class CombatTests : GameTest
 {
-	static T Set<T>(T target, params object[] pairs)
-	{
-		for (int i = 0; i < pairs.Length; i += 2) Host.Set(target, (string)pairs[i], pairs[i + 1]);
-		return target;
-	}
-
 	static GameObject[] Clones(string name) => Object.FindObjectsOfType<GameObject>().Where(g => g.name == name + "(Clone)").ToArray();
 
 	/// <summary>A trigger shot flying along +z by speed each fixed step.</summary>

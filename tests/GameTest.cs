@@ -18,6 +18,13 @@ public abstract class GameTest : IDisposable
 	protected static GameObject Obj(string name, GameObject parent = null, params Type[] components)
 		=> parent == null ? new GameObject(name, components) : Host.Child(parent, name, components);
 
+	/// <summary>Sets inspector fields given as name, value pairs.</summary>
+	protected static T Set<T>(T target, params object[] pairs)
+	{
+		for (int i = 0; i < pairs.Length; i += 2) Host.Set(target, (string)pairs[i], pairs[i + 1]);
+		return target;
+	}
+
 	protected static AudioClip[] Clips(int count) => Enumerable.Range(0, count).Select(i => new AudioClip { name = "clip" + i }).ToArray();
 
 	protected static TMP_Text Text(GameObject parent, string name) => Obj(name, parent, typeof(TMP_Text)).GetComponent<TMP_Text>();

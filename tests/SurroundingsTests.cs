@@ -5,12 +5,6 @@ using Xunit;
 
 public class SurroundingsTests : GameTest
 {
-	static T Set<T>(T target, params object[] pairs)
-	{
-		for (int i = 0; i < pairs.Length; i += 2) Host.Set(target, (string)pairs[i], pairs[i + 1]);
-		return target;
-	}
-
 	static GameObject Box(string name, Vector3 at, Vector3 size, bool trigger = false)
 	{
 		var go = Obj(name, null, typeof(BoxCollider));
