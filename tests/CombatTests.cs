@@ -219,7 +219,7 @@ public class CombatTests : GameTest
 		Hud();
 		PlayerRig(new Vector3(0, 1, -5));
 		Sprite damaged = new Sprite(), destroyed = new Sprite();
-		Material worn = new Material(), wrecked = new Material();
+		Material worn = new Material { name = "worn" }, wrecked = new Material { name = "wrecked" };
 		var part = Host.Prefab("Part", typeof(Rigidbody));
 		var prop = Prop(new Vector3(0, 0.5f, 0), 9, "hasDamagedSprite", true, "damagedSprite", damaged, "destroyedSprite", destroyed,
 			"hasDamagedTexture", true, "damagedMaterial", worn, "hasVeryDamagedTexture", true, "veryDamagedMaterial", wrecked,
@@ -244,12 +244,12 @@ public class CombatTests : GameTest
 		prop.TakeDamageSimple(1);
 		Host.Frame();
 		Assert.Same(damaged, sprite.sprite);
-		Assert.Same(worn, mesh.material);
+		Assert.Equal("worn", mesh.material.name);
 		prop.TakeDamage(1, 0.1f);
 		Host.Frame();
-		Assert.Same(worn, mesh.material);
+		Assert.Equal("worn", mesh.material.name);
 		Host.Run(0.1f);
-		Assert.Same(wrecked, mesh.material);
+		Assert.Equal("wrecked", mesh.material.name);
 
 		prop.TakeDamageSimple(5);
 		prop.TakeDamageSimple(5);

@@ -88,24 +88,32 @@ public class SurroundingsTests : GameTest
 	public void AnimatedTextureShowsEachFrameForTheRatePlusItsDelayAndFloorBloodGrowsToItsMaximum()
 	{
 		var pack = ScriptableObject.CreateInstance<TextureAnimationPack>();
-		Texture2D a = new Texture2D(), b = new Texture2D();
+		Texture2D a = new Texture2D(), b = new Texture2D(), c = new Texture2D();
 		pack.frames = new[] { new TextureAnimationPack.Frame { texture = a }, new TextureAnimationPack.Frame { texture = b, delay = 0.1f } };
+		var other = ScriptableObject.CreateInstance<TextureAnimationPack>();
+		other.frames = new[] { new TextureAnimationPack.Frame { texture = c } };
 		var material = new Material();
-		var screen = Obj("Screen", null, typeof(MeshRenderer));
-		screen.GetComponent<MeshRenderer>().material = material;
-		screen.AddComponent<AnimatedTexture>().animation = pack;
+		Material Screen(TextureAnimationPack animation)
+		{
+			var renderer = Obj("Screen", null, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+			renderer.material = material;
+			renderer.gameObject.AddComponent<AnimatedTexture>().animation = animation;
+			return renderer.material;
+		}
+		var shown = Screen(pack);
+		Screen(other);
 		var pool = Obj("Pool");
 		Set(pool.AddComponent<FloorBlood>(), "minimum", 1f, "maximum", 1.25f, "smooth", 0.1f, "time", 0.1f);
 
 		Host.Run(0.1f);
-		Assert.Same(a, material.mainTexture);
+		Assert.Same(a, shown.mainTexture);
 		Assert.Equal(Vector3.one, pool.transform.localScale);
 		Host.Run(0.1f);
-		Assert.Same(b, material.mainTexture);
+		Assert.Same(b, shown.mainTexture);
 		Host.Run(0.1f);
-		Assert.Same(b, material.mainTexture);
+		Assert.Same(b, shown.mainTexture);
 		Host.Run(0.14f);
-		Assert.Same(a, material.mainTexture);
+		Assert.Same(a, shown.mainTexture);
 		Host.Run(1f);
 		Assert.True(pool.transform.localScale == new Vector3(1.3f, 1.3f, 1.3f));
 	}

@@ -199,7 +199,10 @@ public class WeaponTests : GameTest
 	public void RaisingBlocksFiringAndSwitchingForTimeToUpAndEnergyRegainsBetweenShots()
 	{
 		var gun = Gun("Auto", "Bullets");
-		var knife = Obj("Knife", GameObject.Find("Weapons"));
+		var laser = Gun("Auto", "Energy");
+		var beam = Obj("Beam", laser.gameObject);
+		Host.Set(laser, "laserTracerSprite", beam);
+		laser.gameObject.SetActive(true);
 		var switching = WeaponSwitching.instance;
 		switching.hasPistol = true;
 		var keys = InputManager.Instance.Player;
@@ -207,7 +210,7 @@ public class WeaponTests : GameTest
 		Host.Frame();
 		Assert.False(switching.readySwap || GlobalLogic.canChangeWeapon);
 		Assert.Same(Host.Get(gun, "crosshairSprite"), UnityEngine.Object.FindAnyObjectByType<Crosshair>().GetComponent<Image>().sprite);
-		Assert.Same(Host.Get(gun, "upSound"), Camera.main.GetComponent<AudioSource>().played.Single());
+		Assert.Same(Host.Get(gun, "upSound"), Camera.main.GetComponent<AudioSource>().played.Last());
 		keys.SecondWeapon.Press();
 		Host.Run(0.08f);
 		Assert.True(gun.gameObject.activeSelf);
@@ -215,8 +218,9 @@ public class WeaponTests : GameTest
 		Assert.True(switching.readySwap && GlobalLogic.canChangeWeapon);
 		keys.SecondWeapon.Press();
 		Host.Frames(2);
-		Assert.Equal((false, true), (gun.gameObject.activeSelf, knife.activeSelf));
-
+		Assert.Equal((false, true), (gun.gameObject.activeSelf, laser.gameObject.activeSelf));
+		Host.Run(0.12f);
+		Assert.False(beam.activeSelf);
 		keys.FirstWeapon.Press();
 		Host.Frames(2);
 		fire.Press();

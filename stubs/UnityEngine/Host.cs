@@ -144,8 +144,9 @@ namespace UnityEngine
 			for (var pending = Live("Start").Where(b => !b.started).ToList(); pending.Count > 0; pending = Live("Start").Where(b => !b.started).ToList())
 				foreach (var b in pending)
 				{
-					b.started = true;
-					if (b.isActiveAndEnabled && !b.destroyed) Messages.Call(b, "Start", null);
+					// Start runs when the behaviour is first active and enabled, however late.
+					if (b.destroyed) b.started = true;
+					else if (b.isActiveAndEnabled) { b.started = true; Messages.Call(b, "Start", null); }
 				}
 		}
 

@@ -34,7 +34,14 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material material;
+		Material shown;
+		[System.NonSerialized] bool own;
+		// The first read after a material is set gives this renderer its own copy.
+		public Material material
+		{
+			get { if (!own && shown != null) { shown = new Material(shown); own = true; } return shown; }
+			set { shown = value; own = false; }
+		}
 	}
 	public class MeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer
