@@ -101,6 +101,20 @@ public class CombatTests : GameTest
 	}
 
 	[Fact]
+	public void PlayerShotsAndBlastsHurtAnEnemyAI()
+	{
+		var enemy = EnemyAITests.Level(typeof(Officer), new Vector3(0, 1, 30));
+		var shot = Shot(new Vector3(0, 1, -3), 1f, "isPlayerProjectile", true, "hasTailSprites", false);
+		Host.Frames(6);
+		Assert.Equal(90, enemy.health);
+		Assert.False(shot);
+
+		Object.Instantiate(Blast(0, 30), new Vector3(0, 1, 2), Quaternion.identity);
+		Host.Frame();
+		Assert.Equal(60, enemy.health);
+	}
+
+	[Fact]
 	public void AnExplosionHurtsEverythingInItsRadiusOnceThenAnimatesAndRemovesItself()
 	{
 		Hud();

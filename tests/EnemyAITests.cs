@@ -16,7 +16,7 @@ public class EnemyAITests : GameTest
 	/// <summary>The HUD, a player on the Player layer at playerPos (with a boss bar of his own), and an
 	/// enemy of the given type at the origin, its own fields filled as a level would: shoot points,
 	/// projectile "Shot", effects "Boom", clips named after their fields.</summary>
-	static EnemyAI Level(Type type, Vector3 playerPos, Action<EnemyAI> setup = null)
+	internal static EnemyAI Level(Type type, Vector3 playerPos, Action<EnemyAI> setup = null)
 	{
 		Hud();
 		var player = PlayerRig(playerPos);
@@ -171,29 +171,40 @@ public class EnemyAITests : GameTest
 	}
 
 	[Fact]
-	public void DamageIsDividedByTheDifficultyAndAHitHurtsWithOneSound()
+	public void TheWeaponsDamageIsDividedByTheDifficultyHitsHurtWithOneSoundAndEnoughShotsKill()
 	{
-		var e = Level(typeof(Officer), new Vector3(0, 1, 30), x =>
+		var e = Level(typeof(Officer), new Vector3(0, 0, -15), x =>
 		{
+			x.hurtTime = 0.5f;
 			Host.Set(x, "hasParts", true);
 			Host.Set(x, "part", Prefab("Part"));
 			Host.Set(x, "partCount", 2);
 			Host.Set(x, "partsForce", 100f);
 		});
-		Host.Frame();
+		Gun("Semi", "None");
+		var fire = InputManager.Instance.Player.Fire;
+		void Shoot() { fire.Press(); Host.Frame(); fire.Release(); Host.Run(0.3f); }
+		Host.Run(0.3f);
 		Difficulty.instance.currentDifficulty = DifficultyType.hard;
-		e.TakeDamage(10);
+		Shoot();
 		Assert.Equal(95, e.health);
 		Assert.True(e.isHurt && e.isChased);
 		Assert.True(e.animator.GetBool("Damage"));
+		Assert.Single(All("Blood"));
 		Difficulty.instance.currentDifficulty = DifficultyType.nightmare;
-		e.TakeDamage(10);
+		Shoot();
 		Assert.Equal(93, e.health);
 		Assert.Equal(1, Played(e, "hurtClips"));
 		Assert.Equal(4, All("Part").Length);
 		Assert.True(All("Part").All(p => p.GetComponent<Rigidbody>().velocity != Vector3.zero));
-		Host.Run(0.2f);
+		Host.Run(0.3f);
 		Assert.False(e.isHurt || e.animator.GetBool("Damage"));
+
+		Difficulty.instance.currentDifficulty = DifficultyType.normal;
+		for (int i = 0; i < 9; i++) Shoot();
+		Assert.Equal(3, e.health);
+		Shoot();
+		Assert.True(e.isDead);
 	}
 
 	[Fact]

@@ -80,4 +80,39 @@ public abstract class GameTest : IDisposable
 		player.SetActive(true);
 		return player;
 	}
+
+	/// <summary>A weapon as a level holds it: the first child of WeaponSwitching, with its own InputManager bound to Fire as PlayerInput binds it.</summary>
+	protected static Weapon Gun(string gunType, string ammoType, int bulletsPerTap = 1, float spread = 0)
+	{
+		var fire = InputManager.Instance.Player.Fire;
+		var go = Obj("Gun", GameObject.Find("Weapons"));
+		go.SetActive(false);
+		go.AddComponent<AudioSource>();
+		go.AddComponent<Animator>();
+		var input = go.AddComponent<InputManager>();
+		fire.started += input.OnFire;
+		fire.performed += input.OnFire;
+		fire.canceled += input.OnFire;
+		var w = go.AddComponent<Weapon>();
+		var sphere = Obj("SoundSphere", go, typeof(SphereCollider), typeof(WeaponSoundSphere)).GetComponent<SphereCollider>();
+		sphere.isTrigger = true;
+		Host.Set(w, "gunType", Enum.Parse(Host.Get(w, "gunType").GetType(), gunType));
+		Host.Set(w, "ammoType", Enum.Parse(Host.Get(w, "ammoType").GetType(), ammoType));
+		foreach (var (f, v) in new (string, object)[] { ("damage", 10), ("fireRate", 4f), ("range", 20f), ("bulletsPerTap", bulletsPerTap),
+			("spreadX", spread), ("timeToUp", 0.1f), ("shakeDuration", 0.3f), ("shakeMagnitude", 0.2f), ("normalZoom", 60f), ("shootZoom", 40f),
+			("shootSmooth", 10f), ("stableSmooth", 10f), ("stableTime", 0.1f), ("shootSounds", Clips(2)), ("nullAmmoSound", new AudioClip()),
+			("reloadSound", new AudioClip()), ("upSound", new AudioClip()), ("isReloadSound", true), ("soundCollider", sphere),
+			("playerSource", Camera.main.GetComponent<AudioSource>()), ("crosshairSprite", new Sprite()), ("bloodSplash", Host.Prefab("Splash")),
+			("projectile", Host.Prefab("Rocket")), ("hasProjectile", ammoType == "Rockets") })
+			Host.Set(w, f, v);
+		w.ammoText = Text(go, "AmmoText");
+		w.tracer = Host.Prefab("Tracer", typeof(TrailRenderer)).GetComponent<TrailRenderer>();
+		w.impactEffect = Host.Prefab("Impact");
+		w.bloodImpactEffect = Host.Prefab("Blood");
+		w.bulletHole = Host.Prefab("Hole");
+		w.shootPoint = Obj("Muzzle", go).transform;
+		w.shootPoint.localPosition = new Vector3(0.2f, -0.2f, 0.5f);
+		w.layerMask = 1;
+		return w;
+	}
 }

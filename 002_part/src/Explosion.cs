@@ -51,6 +51,7 @@ public class Explosion : MonoBehaviour
                 PlayerController player = col.GetComponent<PlayerController>();
                 EnemyController enemy = col.GetComponent<EnemyController>();
                 Destructive destructive = col.GetComponent<Destructive>();
+                EnemyAI enemyAI = col.GetComponent<EnemyAI>();
                 if(player)
                 {
                     player.GetComponent<HealthSystem>().DamageDeal(playerDamage, playerDamage, true);
@@ -71,6 +72,10 @@ public class Explosion : MonoBehaviour
                         Instantiate(bloosSplash, enemy.transform.position + new Vector3(0f, 0.75f, 0f), Random.rotation);
                         Instantiate(bloosSplash, enemy.transform.position + new Vector3(0f, 0.5f, 0f), Random.rotation);
                     }
+                }
+                if(enemyAI)
+                {
+                    enemyAI.TakeDamage(enemyDamage);
                 }
                 if(destructive)
                 {

@@ -114,6 +114,12 @@ public class Projectile : MonoBehaviour
                 StartCoroutine(DestroyProjectile(false));
             }
 
+            else if(isPlayerProjectile && other.GetComponent<EnemyAI>())
+            {
+                other.GetComponent<EnemyAI>().TakeDamage(damage);
+                StartCoroutine(DestroyProjectile(false));
+            }
+
             else if(other.GetComponent<Destructive>()) //огонь-харт ситэмы
             {
                 Destructive dress;

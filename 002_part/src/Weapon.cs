@@ -417,6 +417,11 @@ public class Weapon : MonoBehaviour
 						obj3.transform.position = rayHit.point;
 					}
 				}
+				else if (rayHit.collider.TryGetComponent(out EnemyAI enemyAI))
+				{
+					enemyAI.TakeDamage(damage);
+					Instantiate(enemyAI.hasBlood ? bloodImpactEffect : impactEffect, rayHit.point, Quaternion.identity);
+				}
 				else
 				{
 					GameObject obj = Instantiate(impactEffect, rayHit.point, Quaternion.identity);
