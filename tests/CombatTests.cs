@@ -101,6 +101,33 @@ public class CombatTests : GameTest
 	}
 
 	[Fact]
+	public void AnEnemyShotHurtsThePlayerAnEnemyAndAPropOnceEachAndOnlyAPiercingOneFliesOn()
+	{
+		Hud();
+		var health = PlayerRig(new Vector3(0, 1, 0)).GetComponent<HealthSystem>();
+		var enemy = Enemy(new Vector3(0, 1, 3));
+		var prop = Prop(new Vector3(0, 1, 6), 100);
+		Obj("Wall", null, typeof(BoxCollider)).transform.position = new Vector3(0, 1, 9);
+		var shot = Shot(new Vector3(0, 1, -3.2f), 1.5f, "multiplyTrigger", true, "hasTailSprites", false);
+
+		Host.Frames(2);
+		Assert.Equal(90, health.health);
+		Assert.True(shot);
+		Host.Frames(2);
+		Assert.Equal(90f, Health(enemy));
+		Assert.True(shot);
+		Host.Frames(3);
+		Assert.Equal(new[] { 90, 90f, 90f }, new[] { health.health, Health(enemy), Health(prop) });
+		Host.Frame();
+		Assert.False(shot);
+
+		var plain = Shot(new Vector3(0, 1, 1.3f), 1.5f, "hasTailSprites", false);
+		Host.Frame();
+		Assert.Equal(80f, Health(enemy));
+		Assert.False(plain);
+	}
+
+	[Fact]
 	public void PlayerShotsAndBlastsHurtAnEnemyAI()
 	{
 		var enemy = EnemyAITests.Level(typeof(Officer), new Vector3(0, 1, 30));
@@ -120,6 +147,7 @@ public class CombatTests : GameTest
 		Hud();
 		var health = PlayerRig(new Vector3(2, 1, 0)).GetComponent<HealthSystem>();
 		var near = Enemy(new Vector3(0, 1, -2));
+		near.gameObject.AddComponent<SphereCollider>();
 		var far = Enemy(new Vector3(0, 1, 9));
 		var prop = Prop(new Vector3(0, 0.5f, 2), 100);
 		var frames = new[] { new Sprite(), new Sprite() };

@@ -111,6 +111,50 @@ public class EnemyAITests : GameTest
 		Assert.Equal(80, health.health);
 	}
 
+	[Fact]
+	public void APendingRaiseIsCalledOffByAHitAndByAnAttack()
+	{
+		var s = Level(typeof(MeleeSoldier), new Vector3(0, 1, 6), x => { x.chaseDelay = 0.3f; x.hurtTime = 0.5f; });
+		Host.Frame();
+		Assert.True(s.isChased);
+		s.TakeDamage(10);
+		Host.Run(0.4f);
+		Assert.Equal(Vector3.zero, s.transform.position);
+		Host.Run(1f);
+		Assert.True(s.transform.position.z > 0.5f);
+
+		Host.Reset();
+		s = Level(typeof(MeleeSoldier), new Vector3(0, 1, 1.5f), x => x.chaseDelay = 0.3f);
+		Host.Frame();
+		Assert.True(s.isChased && s.isAttack);
+		Host.Run(1f);
+		Assert.Equal(Vector3.zero, s.agent.destination);
+	}
+
+	[Fact]
+	public void EnemiesLeftWithoutAttackClipsOrAnAgentStillFight()
+	{
+		var health = Level(typeof(MeleeSoldier), new Vector3(0, 1, 1.5f), x => { x.attackClips = new AudioClip[0]; x.attackTime = 0.2f; })
+			.player.GetComponent<HealthSystem>();
+		Host.Run(0.6f);
+		Assert.Equal(80, health.health);
+
+		foreach (var type in new[] { typeof(Officer), typeof(BigZombie), typeof(RocketTurret) })
+		{
+			Host.Reset();
+			Level(type, new Vector3(0, 1, 4), x =>
+			{
+				x.attackRange = 5;
+				x.attackClips = new AudioClip[0];
+				if (type == typeof(BigZombie)) Host.Set(x, "shootSound", new AudioClip[0]);
+				if (type == typeof(RocketTurret)) { x.moving = false; UnityEngine.Object.Destroy(x.GetComponent<NavMeshAgent>()); }
+			});
+			Host.Run(1.5f);
+			Assert.NotEmpty(All("Shot"));
+			Assert.DoesNotContain(Host.Logs, l => l.type == LogType.Exception);
+		}
+	}
+
 	[Theory]
 	[InlineData(typeof(Drone), "shootPoint shootPoint2", 1)]
 	[InlineData(typeof(Ghost), "shootPoint1 shootPoint2", 1)]

@@ -94,14 +94,32 @@ public class EnemyTests : GameTest
 
 		e.Hurt(80);
 		Assert.True(e.isDeath);
-		Assert.False(e.enabled || e.GetComponent<Collider>().enabled || e.GetComponent<NavMeshAgent>().enabled);
+		Assert.False(e.GetComponent<NavMeshAgent>().enabled);
 		Assert.Equal("Die", e.GetComponent<Animator>().state);
-		Assert.Equal(1, UnityEngine.Object.FindObjectOfType<LevelStatsCounter>().killedEnemies);
-		Assert.Equal(new[] { "impact", "hurt", "impact", "drop", "death" }, Played(e).Take(5));
+		var stats = UnityEngine.Object.FindObjectOfType<LevelStatsCounter>();
 		Host.Run(0.4f);
+		Assert.True(e.enabled && e.GetComponent<Collider>().enabled);
+		Assert.Equal(0, stats.killedEnemies);
+		Host.Run(0.1f);
+		Assert.False(e.enabled || e.GetComponent<Collider>().enabled);
+		Assert.Equal(1, stats.killedEnemies);
+		Assert.Equal(new[] { "impact", "hurt", "impact", "death", "drop" }, Played(e));
 		Assert.Null(GameObject.Find("Eye"));
+		Host.Run(0.4f);
 		Assert.Empty(All("FloorBlood"));
 		Host.Run(0.2f);
 		Assert.Single(All("FloorBlood"));
+	}
+
+	[Fact]
+	public void DeathCancelsTheAttackUnderWay()
+	{
+		var e = Level(new Vector3(0, 1, 2));
+		Host.Frame();
+		Assert.True((bool)Host.Get(e, "attacking"));
+		e.Hurt(100);
+		Host.Run(4f);
+		Assert.DoesNotContain(Host.Logs, l => l.type == LogType.Error || l.type == LogType.Exception);
+		Assert.Equal(100, GameObject.FindWithTag("Player").GetComponent<HealthSystem>().health);
 	}
 }

@@ -37,8 +37,13 @@ public class PlatformTests : GameTest, IDisposable
 		Host.StartGame();
 		Assert.NotNull(GameObject.Find("Nik Platform Object").GetComponent<NikBehaviour>());
 		Assert.False(NikBehaviour.IsPlatformReady);
+		Host.Frame();
+		// A second start while the first waits for sign-in waits for it and signs in no more.
+		var host = GameObject.Find("Nik Platform Object").GetComponent<NikBehaviour>();
+		host.StartCoroutine(NikBehaviour.Platform.InitializeAsync());
 		Host.Frames(5);
 		Assert.True(NikBehaviour.IsPlatformReady);
+		Assert.Equal(0, Logged("GOG Galaxy: Error"));
 		Assert.True(GalaxyHost.SignedIn && GalaxyHost.StatsRetrieved);
 		Assert.Equal(5, GalaxyHost.ListenerCount);
 		Assert.Equal(1, Logged("InitializeAsync complete"));

@@ -42,8 +42,9 @@ public class PlayerTests : GameTest
 		Tap(keys.ThreeWeapon);
 		Assert.Equal(2, Shown());
 		Scroll(1);
+		Assert.Equal(4, Shown());
 		Tap(keys.FourWeapon);
-		Assert.Equal(2, Shown());
+		Assert.Equal(4, Shown());
 
 		switching.readySwap = false;
 		Tap(keys.FirstWeapon);
@@ -51,7 +52,7 @@ public class PlayerTests : GameTest
 		GlobalLogic.canChangeWeapon = false;
 		Tap(keys.FirstWeapon);
 		Scroll(1);
-		Assert.Equal(2, Shown());
+		Assert.Equal(4, Shown());
 		GlobalLogic.canChangeWeapon = true;
 		Tap(keys.FirstWeapon);
 		Assert.Equal(0, Shown());

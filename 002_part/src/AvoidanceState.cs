@@ -43,7 +43,7 @@ public class AvoidanceState : EnemyStateBase
     /// <summary>
     /// Tries up to 10 random points within searchRadius. A point counts only if it snaps to the
     /// NavMesh, lies no more than 1 m above origin and has a complete path. If none qualify, it
-    /// returns Vector3.zero, the world origin.
+    /// returns origin, so the dodge ends at once.
     /// </summary>
     private Vector3 GetRandomNavMeshPoint(Vector3 origin, float searchRadius)
     {
@@ -66,7 +66,7 @@ public class AvoidanceState : EnemyStateBase
             }
         }
 
-        return Vector3.zero;
+        return origin;
     }
 
 

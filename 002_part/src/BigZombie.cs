@@ -64,7 +64,7 @@ public class BigZombie : EnemyAI
             if(hit.collider.CompareTag("Player"))
             {
                 Debug.Log(hit.collider.tag);
-                if(attackClips != null)
+                if(attackClips.Length > 0)
                 {
                     AudioClip attackSound = attackClips[Random.Range(0, attackClips.Length)];
                     source.PlayOneShot(attackSound);
@@ -85,9 +85,8 @@ public class BigZombie : EnemyAI
         if (isHurt == false && isDeath == false)
         {
             animator.SetBool("RangeAttack", true);
-            if(attackClips != null)
+            if(shootSound.Length > 0)
             {
-                // Tests attackClips but picks from shootSound, so an empty shootSound throws.
                 AudioClip attackSound = shootSound[Random.Range(0, shootSound.Length)];
                 source.PlayOneShot(attackSound);
             }
@@ -98,7 +97,7 @@ public class BigZombie : EnemyAI
         if (isHurt == false && isDeath == false)
         {
             animator.SetBool("RangeAttack", true);
-            if(attackClips != null)
+            if(shootSound.Length > 0)
             {
                 AudioClip attackSound = shootSound[Random.Range(0, shootSound.Length)];
                 source.PlayOneShot(attackSound);
@@ -109,7 +108,7 @@ public class BigZombie : EnemyAI
         if (isHurt == false && isDeath == false)
         {
             animator.SetBool("RangeAttack", true);
-            if(attackClips != null)
+            if(shootSound.Length > 0)
             {
                 AudioClip attackSound = shootSound[Random.Range(0, shootSound.Length)];
                 source.PlayOneShot(attackSound);
@@ -120,7 +119,7 @@ public class BigZombie : EnemyAI
         if (isHurt == false && isDeath == false)
         {
             animator.SetBool("RangeAttack", true);
-            if(attackClips != null)
+            if(shootSound.Length > 0)
             {
                 AudioClip attackSound = shootSound[Random.Range(0, shootSound.Length)];
                 source.PlayOneShot(attackSound);
@@ -131,7 +130,7 @@ public class BigZombie : EnemyAI
         if (isHurt == false && isDeath == false)
         {
             animator.SetBool("RangeAttack", true);
-            if(attackClips != null)
+            if(shootSound.Length > 0)
             {
                 AudioClip attackSound = shootSound[Random.Range(0, shootSound.Length)];
                 source.PlayOneShot(attackSound);

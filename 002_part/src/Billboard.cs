@@ -14,6 +14,10 @@ public class Billboard : MonoBehaviour
         // change.
         NoClipManager.OnSimpleEvent += UpdateTarget;
     }
+    private void OnDestroy()
+    {
+        NoClipManager.OnSimpleEvent -= UpdateTarget;
+    }
     private void Update()
     {
         transform.LookAt(player.transform.position);

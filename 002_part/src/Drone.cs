@@ -21,7 +21,7 @@ public class Drone: EnemyAI
         if (isHurt == false && isDeath == false && isDeath == false)
         {
             animator.SetBool("Attack", true);
-            if(attackClips != null)
+            if(attackClips.Length > 0)
             {
                 AudioClip attackSound = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(attackSound);
@@ -32,7 +32,7 @@ public class Drone: EnemyAI
         if (isHurt == false && isDeath == false && isDeath == false)
         {
             animator.SetBool("Attack", true);
-            if(attackClips != null)
+            if(attackClips.Length > 0)
             {
                 AudioClip attackSound = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(attackSound);

@@ -197,7 +197,7 @@ public class Enemy : MonoBehaviour
         // range. The alreadyAttacked flag is what keeps it to one attack per timeBeetwenAttack.
         if (playerInSightRange && playerInAtackRange && playerIsVisible && !isDeath)
         {
-            StartCoroutine(AttackPlayer());
+            StartCoroutine("AttackPlayer");
         }
     }
 
@@ -243,7 +243,7 @@ public class Enemy : MonoBehaviour
             // shootCount of 2 fires shots for counts 0, 1 and 2.
             if (attackType == AttackType.ranged && shootedCount <= shootCount && readyToShoot)
             {
-                StartCoroutine(RangedAttackStart());
+                StartCoroutine("RangedAttackStart");
                 attacking = true;
             }
 
@@ -332,20 +332,19 @@ public class Enemy : MonoBehaviour
 
     private void Patrolling()
     {
-        // The patrol point is picked around the world origin at height 0, not around the enemy.
-        // Each axis is drawn from -patrollingRange to patrollingRange.
+        // The patrol point is picked around the enemy. Each axis is drawn from -patrollingRange to
+        // patrollingRange.
         float randomZ = Random.Range(-patrollingRange, patrollingRange);
         float randomX = Random.Range(-patrollingRange, patrollingRange);
-        agent.SetDestination(new Vector3(randomX, 0f, randomZ));
+        agent.SetDestination(transform.position + new Vector3(randomX, 0f, randomZ));
         enemyState = EnemyState.run;
     }
 
     public void Hurt(int damageCount)
     {
-        // StopCoroutine with a fresh iterator does not match coroutines already running, so these
-        // calls do not cancel an attack in progress.
-        StopCoroutine(AttackPlayer());
-        StopCoroutine(RangedAttackStart());
+        // Both are started by name, so stopping them by name cancels an attack still waiting to begin.
+        StopCoroutine("AttackPlayer");
+        StopCoroutine("RangedAttackStart");
         // Blood and the impact sound happen on every hit, including hits on an enemy that is
         // already dead.
         WallBloodSpawn();
@@ -430,18 +429,19 @@ public class Enemy : MonoBehaviour
 
     private void Death()
     {
-        StopCoroutine(AttackPlayer());
+        // Pending attacks, bursts and their reset end here, before the agent and the ray go.
+        StopAllCoroutines();
         GetComponent<NavMeshAgent>().enabled = false;
-        // The extra argument is passed to a method that takes no parameters, so Dead runs at once
-        // rather than after 0.45 seconds.
+        // Dead runs after 0.45 seconds.
         StartCoroutine("Dead", 0.45f);
         AudioClip clip = deathSound[Random.Range(0, deathSound.Length)];
         source.PlayOneShot(clip);
 
     }
 
-    private IEnumerator Dead()
+    private IEnumerator Dead(float delay)
     {
+        yield return new WaitForSeconds(delay);
         StopCoroutine(AttackPlayer());
         AudioClip clip = deadDropSound[Random.Range(0, deadDropSound.Length)];
         Invoke("FloorBloodSpawn", 0.5f);

@@ -119,7 +119,7 @@ public abstract class EnemyAI : MonoBehaviour
   private void Start()
   {
     health = maxHealth;
-    agentSpeed = agent.speed;
+    if (agent != null) { agentSpeed = agent.speed; }
   }
 
 
@@ -150,12 +150,12 @@ public abstract class EnemyAI : MonoBehaviour
       {
         if (hit.collider.CompareTag("Player"))
         {
-          StartCoroutine(Raise());
+          StartCoroutine("Raise");
         }
       }
       else if (isChased)
       {
-        StartCoroutine(Raise());
+        StartCoroutine("Raise");
       }
     }
     else //if player not in the sight range (looks like idle state)
@@ -174,8 +174,8 @@ public abstract class EnemyAI : MonoBehaviour
       {
         Debug.Log(hit2.collider.name);
         isAttack = true; //then starting to attack
-        // A new iterator does not match the running Raise, so this call does not stop it.
-        if (moving) { StopCoroutine(Raise()); }
+        // Raise is started by name, so stopping it by name ends every pending Raise.
+        if (moving) { StopCoroutine("Raise"); }
         StartCoroutine(Attack()); 
       }
     }
@@ -295,7 +295,7 @@ public abstract class EnemyAI : MonoBehaviour
       StartCoroutine(PlayHurtSound(isHurt));
       isHurt = true;
       animator.SetBool("Damage", true);
-      StopCoroutine(Raise());
+      StopCoroutine("Raise");
       StopCoroutine(Chasing(CalculatePlayerTransform()));
       StopCoroutine(Attack());
       Debug.Log("КАРУТИНА СТАРТАНУЛА");

@@ -43,11 +43,13 @@ public class Explosion : MonoBehaviour
         // With both damages zero the blast is purely visual and no overlap query runs.
         if(enemyDamage > 0 || playerDamage > 0)
         {
-            // Every collider in the radius is checked, so one object with several colliders is
-            // damaged once per collider.
+            // Every collider in the radius is checked, but an object with several colliders is
+            // damaged only once.
             Collider[] cols = Physics.OverlapSphere(transform.position, radius);
+            HashSet<GameObject> damaged = new HashSet<GameObject>();
             foreach(Collider col in cols)
             {
+                if(!damaged.Add(col.gameObject)) continue;
                 PlayerController player = col.GetComponent<PlayerController>();
                 EnemyController enemy = col.GetComponent<EnemyController>();
                 Destructive destructive = col.GetComponent<Destructive>();

@@ -28,7 +28,7 @@ public class Flamer : EnemyAI
         {
             animator.SetBool("Attack", true);
             // Only null is checked, so an assigned attackClips array must hold at least one clip.
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -43,7 +43,7 @@ public class Flamer : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -56,7 +56,7 @@ public class Flamer : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -69,7 +69,7 @@ public class Flamer : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -82,7 +82,7 @@ public class Flamer : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -95,7 +95,7 @@ public class Flamer : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -108,7 +108,7 @@ public class Flamer : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -121,7 +121,7 @@ public class Flamer : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -134,7 +134,7 @@ public class Flamer : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);

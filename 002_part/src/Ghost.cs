@@ -23,7 +23,7 @@ public class Ghost : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -37,7 +37,7 @@ public class Ghost : EnemyAI
         {
             // The Attack flag set in step 1 stays on through this step. If step 1 was skipped,
             // this step skips too, because no time passes between the two checks.
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);

@@ -31,7 +31,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -47,7 +47,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -60,7 +60,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -73,7 +73,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -86,7 +86,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -99,7 +99,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -112,7 +112,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -125,7 +125,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -138,7 +138,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -151,7 +151,7 @@ public class Mech : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);

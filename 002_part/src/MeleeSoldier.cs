@@ -23,7 +23,7 @@ public class MeleeSoldier : EnemyAI
         if (Physics.Raycast(sightRaycastObject.transform.position, sightRaycastObject.transform.forward, out hit, attackDistance) && hit.collider.CompareTag("Player"))
         {
             Debug.Log(hit.collider.tag);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);

@@ -162,6 +162,7 @@ public class NikDesktopPlatform : INikPlatform
 	}
 	
 	private bool isInitialized = false;
+	private bool isInitializing = false;
 	private NikPlatformFlags flags;
 	private Encoding saveEncoding = null;
 	private string savePathPrefix = null;
@@ -213,12 +214,17 @@ public class NikDesktopPlatform : INikPlatform
 	
 	public IEnumerator InitializeAsync()
 	{
-		// A second call does nothing, so the editor path and the coroutine cannot both run
-		// sign-in.
+		// A second call waits for a running one and then does nothing, so the editor path and
+		// the coroutine cannot both run sign-in.
+		while (isInitializing)
+		{
+			yield return null;
+		}
 		if (isInitialized)
 		{
 			yield break;
 		}
+		isInitializing = true;
 		
 		shouldPause = false;
 		shouldPauseTimer = 0.0f;
@@ -362,6 +368,7 @@ public class NikDesktopPlatform : INikPlatform
 		
 		// Set even when loading failed, so file access still works without the store.
 		isInitialized = true;
+		isInitializing = false;
 		
 		Debug.Log("InitializeAsync complete");
 		

@@ -21,7 +21,7 @@ public class Officer : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);

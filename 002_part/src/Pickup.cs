@@ -353,8 +353,8 @@ public class Pickup : MonoBehaviour
                     // rockets.
                     other.GetComponentInChildren<AmmoSystem>().AmmoAdd(rocketCount, "Rockets");
                     other.GetComponent<HealthSystem>().StartCoroutine("Pickup");
+                    source.PlayOneShot(clip);
 
-                    // This weapon branch and the ones after it play no sound.
                     sprite.enabled = false;
                     isPicked = true;
                     SpawnItemLog();
@@ -373,6 +373,7 @@ public class Pickup : MonoBehaviour
                     }
                     other.GetComponentInChildren<AmmoSystem>().AmmoAdd(50, "Energy");
                     other.GetComponent<HealthSystem>().StartCoroutine("Pickup");
+                    source.PlayOneShot(clip);
                     sprite.enabled = false;
                     isPicked = true;
                     SpawnItemLog();
@@ -391,6 +392,7 @@ public class Pickup : MonoBehaviour
                     }
                     other.GetComponentInChildren<AmmoSystem>().AmmoAdd(50, "Plasma");
                     other.GetComponent<HealthSystem>().StartCoroutine("Pickup");
+                    source.PlayOneShot(clip);
                     sprite.enabled = false;
                     isPicked = true;
                     SpawnItemLog();
@@ -409,6 +411,7 @@ public class Pickup : MonoBehaviour
                     }
                     other.GetComponentInChildren<AmmoSystem>().AmmoAdd(200, "Fuel");
                     other.GetComponent<HealthSystem>().StartCoroutine("Pickup");
+                    source.PlayOneShot(clip);
                     sprite.enabled = false;
                     isPicked = true;
                     SpawnItemLog();
@@ -428,6 +431,7 @@ public class Pickup : MonoBehaviour
                     }
                     other.GetComponentInChildren<AmmoSystem>().AmmoAdd(50, "Void");
                     other.GetComponent<HealthSystem>().StartCoroutine("Pickup");
+                    source.PlayOneShot(clip);
                     sprite.enabled = false;
                     isPicked = true;
                     SpawnItemLog();

@@ -27,6 +27,7 @@ public class Projectile : MonoBehaviour
     [SerializeField] private GameObject bloodSplash;
     [SerializeField] private GameObject tail;
     private bool canSpawnTrail;
+    private Destructive damagedProp;
     
     void Start()
     {
@@ -67,7 +68,7 @@ public class Projectile : MonoBehaviour
             && hit.collider.GetComponent<EnemyAI>() == null)
             {
                 // Trigger volumes do not stop the bullet, but a Destructive on them still takes
-                // damage.
+                // damage, once per bullet.
                 if (!hit.collider.isTrigger)
                 {
                     Debug.Log("КАСАТЕЛЬНАЯ ЕБАНАЯ");
@@ -75,9 +76,10 @@ public class Projectile : MonoBehaviour
                 }
 
                 Destructive dress;
-                if (hit.collider.TryGetComponent<Destructive>(out dress))
+                if (hit.collider.TryGetComponent<Destructive>(out dress) && dress != damagedProp)
                 {
                    dress.TakeDamage(damage, 0);
+                   damagedProp = dress;
                 }
             }
 
@@ -128,13 +130,12 @@ public class Projectile : MonoBehaviour
                 StartCoroutine(DestroyProjectile(false));
             }
 
-            else //если мы попали в стену и не в игрока или врага, уничтожаем обьект без харт ситэмы
+            else if(isPlayerProjectile) //если мы попали в стену и не в игрока или врага, уничтожаем обьект без харт ситэмы
             {
                 StartCoroutine(DestroyProjectile(true));
             }
-            // This second block runs after the chain above, so an enemy hit here can take damage
-            // twice for one bullet.
-            if(other.GetComponent<Collider>() != null && isPlayerProjectile == false)
+            // Enemy shots that hit none of the above end in this block, which treats them as wall hits.
+            else if(other.GetComponent<Collider>() != null && isPlayerProjectile == false)
             {
                  Debug.Log("HAS COLLITION");
                 EnemyController enemy;
@@ -155,7 +156,7 @@ public class Projectile : MonoBehaviour
                 //стенки дыры и легкоуничтожаемые декорации
                 
                 Destructive dress;
-                // Every non-trigger hit ends in a DestroyProjectile call from this block.
+                // Every hit that reaches this block ends in a DestroyProjectile call from it.
                 if (other.TryGetComponent<Destructive>(out dress))
                 {
                     dress.TakeDamage(damage, 0); //если это не триггер

@@ -34,7 +34,7 @@ public class RangedSoldier : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -45,7 +45,7 @@ public class RangedSoldier : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -56,7 +56,7 @@ public class RangedSoldier : EnemyAI
         if (!isHurt && !isDeath && !isDeath)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);

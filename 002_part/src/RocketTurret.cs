@@ -38,7 +38,7 @@ public class RocketTurret : EnemyAI
         if (!isHurt && !isDeath && !isDead)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -52,7 +52,7 @@ public class RocketTurret : EnemyAI
          if (!isHurt && !isDeath && !isDead)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -64,7 +64,7 @@ public class RocketTurret : EnemyAI
          if (!isHurt && !isDeath && !isDead)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
@@ -76,7 +76,7 @@ public class RocketTurret : EnemyAI
          if (!isHurt && !isDeath && !isDead)
         {
             animator.SetBool("Attack", true);
-            if (attackClips != null)
+            if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);

@@ -181,7 +181,7 @@ public class Weapon : MonoBehaviour
 		controls = InputManager.Instance;
 		// Sound
 		source = GetComponent<AudioSource>();
-		holderSource = GetComponentInParent<AudioSource>();
+		if (holderSource == null) holderSource = GetComponentInParent<AudioSource>();
 		animator = GetComponent<Animator>();
 		inputManager = GetComponent<InputManager>();
 		switching = GetComponentInParent<WeaponSwitching>();
@@ -608,7 +608,11 @@ public class Weapon : MonoBehaviour
 	private IEnumerator CamStable()
 	{
 		yield return new WaitForSeconds(stableTime);
-		cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, normalZoom, stableSmooth * Time.deltaTime);
+		while (Mathf.Abs(cam.fieldOfView - normalZoom) > 0.01f)
+		{
+			cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, normalZoom, stableSmooth * Time.deltaTime);
+			yield return null;
+		}
 	}
 
 	IEnumerator ShootSoundColliderStop()

@@ -11,9 +11,9 @@ public class WeaponSway : MonoBehaviour
         controls = InputManager.Instance;
     }
 
-    private void FixedUpdate()
+    private void Update()
     {
-        // The look delta is read on each physics step and turned into a target tilt.
+        // The look delta is read each frame and turned into a target tilt.
         var mouse = controls.Player.Look.ReadValue<Vector2>();
         ApplyRotation(GetRotation(mouse));
     }

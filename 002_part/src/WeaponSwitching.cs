@@ -146,11 +146,15 @@ public class WeaponSwitching : MonoBehaviour
 		
 		if (controls.Player.WeaponSwitching.ReadValue<float>() > 0 && readySwap && GlobalLogic.canChangeWeapon)
 		{
-			// Scrolling up from the highest slot wraps to 0.
+			// Scrolling up from the highest slot wraps to 0; slots not owned are skipped.
 			if (selectedWeapon == maxWeaponCount)
 				selectedWeapon = 0;
 			else
-				selectedWeapon++;
+			{
+				bool[] owned = { true, hasPistol, hasShotgun, hasMinigun, hasRocket, hasLaser, hasPlasma, hasFlame, hasButterfly };
+				do selectedWeapon++;
+				while (selectedWeapon < maxWeaponCount && selectedWeapon < owned.Length && !owned[selectedWeapon]);
+			}
 		}
 
 		if (controls.Player.WeaponSwitching.ReadValue<float>() < 0 && readySwap && GlobalLogic.canChangeWeapon)

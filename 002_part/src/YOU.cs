@@ -52,8 +52,7 @@ public class YOU : EnemyAI
                 spawnBullet.transform.Rotate(CalculateSpread());
             }
         }
-        // The check is against attackClips, but the sound is taken from shootSound.
-        if (attackClips != null)
+        if (shootSound.Length > 0)
         {
             AudioClip clip = shootSound[Random.Range(0, shootSound.Length)];
             source.PlayOneShot(clip);

@@ -42,10 +42,10 @@ namespace UnityEngine.AI
 		[field: System.NonSerialized] public bool hasPath { get; private set; }
 		public bool isOnNavMesh => isActiveAndEnabled;
 
-		// Like the engine, refused (false) by an agent that is disabled or inactive.
+		// Like the engine, refused (false, with an error) by an agent that is disabled or inactive.
 		public bool SetDestination(Vector3 target)
 		{
-			if (!isOnNavMesh) return false;
+			if (!isOnNavMesh) { Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh."); return false; }
 			destination = target;
 			hasPath = true;
 			return true;

@@ -196,8 +196,11 @@ namespace UnityEngine
 			var m = Messages.Find(GetType(), methodName);
 			if (m == null) throw new ArgumentException("Coroutine '" + methodName + "' couldn't be started!");
 			var args = m.GetParameters().Length == 1 ? new[] { value } : new object[0];
-			return StartCoroutine((IEnumerator)m.Invoke(this, args));
+			var c = StartCoroutine((IEnumerator)m.Invoke(this, args));
+			c.method = methodName;
+			return c;
 		}
+		public void StopCoroutine(string methodName) => Coroutines.Stop(c => c.owner == this && c.method == methodName);
 		public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(c => c.owner == this && c.root == routine);
 		public void StopCoroutine(Coroutine routine) => Coroutines.Stop(c => c == routine);
 		public void StopAllCoroutines() => Coroutines.Stop(c => c.owner == this);
@@ -226,6 +229,7 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator root;
+		internal string method;
 		internal Func<bool> waiting;
 		internal bool done;
 		internal int yieldedAt;
