@@ -76,14 +76,21 @@ public class CombatTests : GameTest
 		Assert.Single(Object.FindObjectsOfType<Explosion>());
 	}
 
-	[Fact]
-	public void APlayerShotSparesThePlayerPiercesAnEnemyAndAPropOnceEachAndStopsAtAWall()
+	/// <summary>Along +z at height 1: the player at 0, an enemy at 3, a prop at 6 and a wall at 9.</summary>
+	static (HealthSystem, EnemyController, Destructive) Line()
 	{
 		Hud();
 		var health = PlayerRig(new Vector3(0, 1, 0)).GetComponent<HealthSystem>();
 		var enemy = Enemy(new Vector3(0, 1, 3));
 		var prop = Prop(new Vector3(0, 1, 6), 100);
 		Obj("Wall", null, typeof(BoxCollider)).transform.position = new Vector3(0, 1, 9);
+		return (health, enemy, prop);
+	}
+
+	[Fact]
+	public void APlayerShotSparesThePlayerPiercesAnEnemyAndAPropOnceEachAndStopsAtAWall()
+	{
+		var (health, enemy, prop) = Line();
 		var shot = Shot(new Vector3(0, 1, -3.2f), 1.5f, "isPlayerProjectile", true, "multiplyTrigger", true, "hasTailSprites", false);
 
 		Host.Frames(2);
@@ -103,11 +110,7 @@ public class CombatTests : GameTest
 	[Fact]
 	public void AnEnemyShotHurtsThePlayerAnEnemyAndAPropOnceEachAndOnlyAPiercingOneFliesOn()
 	{
-		Hud();
-		var health = PlayerRig(new Vector3(0, 1, 0)).GetComponent<HealthSystem>();
-		var enemy = Enemy(new Vector3(0, 1, 3));
-		var prop = Prop(new Vector3(0, 1, 6), 100);
-		Obj("Wall", null, typeof(BoxCollider)).transform.position = new Vector3(0, 1, 9);
+		var (health, enemy, prop) = Line();
 		var shot = Shot(new Vector3(0, 1, -3.2f), 1.5f, "multiplyTrigger", true, "hasTailSprites", false);
 
 		Host.Frames(2);
