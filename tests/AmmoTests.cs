@@ -16,12 +16,12 @@ public class AmmoTests : GameTest
 		Assert.Equal("30", GameObject.Find("fuelText").GetComponent<TMPro.TMP_Text>().text);
 
 		ammo.shells = 3;
-		ammo.ammoEqual(5, "Shells");
+		ammo.AmmoSubtract(5, "Shells");
 		Assert.Equal(0, ammo.shells);
 		Assert.Equal("0", GameObject.Find("shellsText").GetComponent<TMPro.TMP_Text>().text);
 
 		ammo.AmmoAdd(50, "Flame");
-		ammo.ammoEqual(50, "Arrows");
+		ammo.AmmoSubtract(50, "Arrows");
 		Assert.Equal(new[] { 100, 0, 30, 0 }, new[] { ammo.bullets, ammo.shells, ammo.fuel, ammo.rockets });
 	}
 }

@@ -77,9 +77,9 @@ public class AmmoSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite the name, this subtracts and clamps at zero: shells 3, count 5 gives 0.
+    /// Subtracts and clamps at zero: shells 3, count 5 gives 0.
     /// </summary>
-    public void ammoEqual(int count, string type)
+    public void AmmoSubtract(int count, string type)
     {
         if (type == "Bullets")
         {

@@ -22,9 +22,9 @@ public class ButterFlyBullet : MonoBehaviour
         // Cleared before the wait so FixedUpdate starts no second coroutine during the delay.
         canSpawn = false;
         GameObject tempBullet = Instantiate(bullet, transform.position, Quaternion.identity);
-        float rotateIndex = Random.Range(0f, 360f);
-        Vector3 rotateUnit = new Vector3(0f, rotateIndex, 0f);
-        tempBullet.transform.Rotate(rotateUnit);
+        float yaw = Random.Range(0f, 360f);
+        Vector3 rotation = new Vector3(0f, yaw, 0f);
+        tempBullet.transform.Rotate(rotation);
         yield return new WaitForSeconds(delay);
         canSpawn = true;
     }

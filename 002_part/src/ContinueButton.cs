@@ -19,19 +19,19 @@ public class ContinueButton : MonoBehaviour
         {
             secondLastButton = settingsButton;
 
-            Button settingsButtonButton = settingsButton.GetComponent<Button>();
-            Navigation navigation2 = settingsButtonButton.navigation;
+            Button settingsUiButton = settingsButton.GetComponent<Button>();
+            Navigation settingsNavigation = settingsUiButton.navigation;
             // Moving down from settings skips the hidden exit button and goes to the English
             // option.
-            navigation2.selectOnDown = GameObject.Find("English").GetComponent<Button>();
-            settingsButtonButton.navigation = navigation2;
+            settingsNavigation.selectOnDown = GameObject.Find("English").GetComponent<Button>();
+            settingsUiButton.navigation = settingsNavigation;
             exitButton.SetActive(false);
 
-            Button continueButtonButton = continueButton.GetComponent<Button>();
-            Navigation navigation = continueButtonButton.navigation;
+            Button continueUiButton = continueButton.GetComponent<Button>();
+            Navigation continueNavigation = continueUiButton.navigation;
             // Moving up from continue wraps to settings, since exit is no longer shown.
-            navigation.selectOnUp = settingsButtonButton;
-            continueButtonButton.navigation = navigation;
+            continueNavigation.selectOnUp = settingsUiButton;
+            continueUiButton.navigation = continueNavigation;
             // Clears the selection so no hidden or stale button stays highlighted.
             EventSystem.current.SetSelectedGameObject(null);
         }
@@ -45,10 +45,10 @@ public class ContinueButton : MonoBehaviour
             FindAnyObjectByType<MainMenu>().GetComponent<SetFirstSelectedOnStart>().firstSelected = newGameButton;
             EventSystem.current.firstSelectedGameObject = newGameButton;
 
-            Button newGameButtonButton = newGameButton.GetComponent<Button>();
-            Navigation navigation = newGameButtonButton.navigation;
-            navigation.selectOnUp = secondLastButton.GetComponent<Button>();
-            newGameButtonButton.navigation = navigation;
+            Button newGameUiButton = newGameButton.GetComponent<Button>();
+            Navigation newGameNavigation = newGameUiButton.navigation;
+            newGameNavigation.selectOnUp = secondLastButton.GetComponent<Button>();
+            newGameUiButton.navigation = newGameNavigation;
 
             // Clearing first makes the next call register as a fresh selection.
             EventSystem.current.SetSelectedGameObject(null);

@@ -17,10 +17,10 @@ public class DeathState : EnemyStateBase
 
         if(controller.deathClips != null && controller.deathClips.Length > 0)
         {
-            AudioClip hurtClip = controller.deathClips[Random.Range(0, controller.deathClips.Length)];
-            if (hurtClip)
+            AudioClip deathClip = controller.deathClips[Random.Range(0, controller.deathClips.Length)];
+            if (deathClip)
             {
-                controller.source.PlayOneShot(hurtClip);
+                controller.source.PlayOneShot(deathClip);
             }
         }
         controller.Death();

@@ -107,8 +107,8 @@ public class Destructive : MonoBehaviour
             {
                 // hurtSound must hold at least one clip when hasSound is set; the int Random.Range
                 // excludes its upper bound.
-                AudioClip originalClip = hurtSound[Random.Range(0, hurtSound.Length)];
-                source.PlayOneShot(originalClip);
+                AudioClip hurtClip = hurtSound[Random.Range(0, hurtSound.Length)];
+                source.PlayOneShot(hurtClip);
             }
 
             currentHealth -= count;
@@ -215,9 +215,9 @@ public class Destructive : MonoBehaviour
         // Pieces start within 1 unit in x and z, and 0.5 to 1.5 units above the object.
         Vector3 spawnPos = new Vector3(transform.position.x + Random.Range(-1.0f, 1.0f), transform.position.y + Random.Range(0.0f, 1.0f) + 0.5f, transform.position.z + Random.Range(-1.0f, 1.0f));
         // Int arguments give whole numbers 0 to 359, which EulerRotation reads as radians.
-        GameObject brokenP = Instantiate(part, spawnPos, Quaternion.EulerRotation(Random.Range(0, 360), Random.Range(0, 360), Random.Range(0, 360)));
+        GameObject brokenPart = Instantiate(part, spawnPos, Quaternion.EulerRotation(Random.Range(0, 360), Random.Range(0, 360), Random.Range(0, 360)));
        
         // The part prefab needs a Rigidbody; upwards modifier 5 lifts the blast direction.
-        brokenP.GetComponent<Rigidbody>().AddExplosionForce(partsForce, transform.position, partRadius, 5.0f);
+        brokenPart.GetComponent<Rigidbody>().AddExplosionForce(partsForce, transform.position, partRadius, 5.0f);
     }
 }

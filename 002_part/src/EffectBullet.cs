@@ -11,11 +11,11 @@ public class EffectBullet : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        CharacterController sf;
-        if (other.TryGetComponent<CharacterController>(out sf))
+        CharacterController characterController;
+        if (other.TryGetComponent<CharacterController>(out characterController))
         {
             // Throws if the controller's object has no VisualEffects child.
-            sf.gameObject.GetComponentInChildren<VisualEffects>().SetEffect(effectType, 3f);
+            characterController.gameObject.GetComponentInChildren<VisualEffects>().SetEffect(effectType, 3f);
         }
     }
 }

@@ -379,23 +379,23 @@ public class Enemy : MonoBehaviour
     {
 
         //right
-        Vector3 hurtTransform = new Vector3(transform.position.x + Random.Range(-1f, 1f), 1f + Random.Range(-1f, 1f), transform.position.z);
+        Vector3 rayOrigin = new Vector3(transform.position.x + Random.Range(-1f, 1f), 1f + Random.Range(-1f, 1f), transform.position.z);
         
-        if (Physics.Raycast(hurtTransform, transform.right, out RaycastHit hit, 3f, bloodMask))
+        if (Physics.Raycast(rayOrigin, transform.right, out RaycastHit hit, 3f, bloodMask))
         {
             var bloodDecal = Instantiate(wallBlood[Random.Range(0, wallBlood.Length)], hit.point, Quaternion.LookRotation(hit.normal));
             bloodDecal.transform.parent = hit.collider.transform;
         }
         //left
-        hurtTransform = new Vector3(transform.position.x + Random.Range(-1f, 1f), 1f + Random.Range(-1f, 1f), transform.position.z);
-        if (Physics.Raycast(hurtTransform, -transform.right, out RaycastHit hit2, 3f, bloodMask))
+        rayOrigin = new Vector3(transform.position.x + Random.Range(-1f, 1f), 1f + Random.Range(-1f, 1f), transform.position.z);
+        if (Physics.Raycast(rayOrigin, -transform.right, out RaycastHit hit2, 3f, bloodMask))
         {
             var bloodDecal = Instantiate(wallBlood[Random.Range(0, wallBlood.Length)], hit2.point, Quaternion.LookRotation(hit2.normal));
             bloodDecal.transform.parent = hit2.collider.transform;
         }
         //forward
-        hurtTransform = new Vector3(transform.position.x + Random.Range(-1f, 1f), 1f + Random.Range(-1f, 1f), transform.position.z);
-        if (Physics.Raycast(hurtTransform, transform.forward, out RaycastHit hit3, 3f, bloodMask))
+        rayOrigin = new Vector3(transform.position.x + Random.Range(-1f, 1f), 1f + Random.Range(-1f, 1f), transform.position.z);
+        if (Physics.Raycast(rayOrigin, transform.forward, out RaycastHit hit3, 3f, bloodMask))
         {
             var bloodDecal = Instantiate(wallBlood[Random.Range(0, wallBlood.Length)], hit3.point, Quaternion.LookRotation(hit3.normal));
             bloodDecal.transform.parent = hit3.collider.transform;

@@ -223,17 +223,17 @@ public abstract class EnemyAI : MonoBehaviour
     isChased = true;
     yield return new WaitForSeconds(chaseDelay);
     // The destination is the player's position taken after chaseDelay, flattened to height 0.
-    StartCoroutine(Chasing(CalculatePlayerTransform()));
+    StartCoroutine(Chasing(CalculatePlayerPosition()));
     yield return null;
   }
 
-  public Vector3 CalculatePlayerTransform() //calculate player position on the ground level
+  public Vector3 CalculatePlayerPosition() //calculate player position on the ground level
   {
-    Vector3 vector3;
-    vector3.y = 0;
-    vector3.x = player.transform.position.x;
-    vector3.z = player.transform.position.z;
-    return vector3;
+    Vector3 groundPosition;
+    groundPosition.y = 0;
+    groundPosition.x = player.transform.position.x;
+    groundPosition.z = player.transform.position.z;
+    return groundPosition;
   }
 
   public virtual IEnumerator Chasing(Vector3 pos) //chasing the player
@@ -296,7 +296,7 @@ public abstract class EnemyAI : MonoBehaviour
       isHurt = true;
       animator.SetBool("Damage", true);
       StopCoroutine("Raise");
-      StopCoroutine(Chasing(CalculatePlayerTransform()));
+      StopCoroutine(Chasing(CalculatePlayerPosition()));
       StopCoroutine(Attack());
       Debug.Log("КАРУТИНА СТАРТАНУЛА");
       yield return new WaitForSeconds(hurtTime);
@@ -415,8 +415,8 @@ public abstract class EnemyAI : MonoBehaviour
   {
     // Parts spawn within 1 unit horizontally and 0.5 to 1.5 units above the enemy's position. They
     // are then pushed out from its centre, with an upward modifier of 5.
-    Vector3 partTransform = new Vector3(transform.position.x + Random.Range(-1f, 1f), transform.position.y + Random.Range(0,1f) + 0.5f, transform.position.z + Random.Range(-1f, 1f));
-    GameObject meat = Instantiate(part, partTransform, Quaternion.EulerRotation(Random.Range(0, 360), Random.Range(0, 360), Random.Range(0, 360)));
+    Vector3 spawnPosition = new Vector3(transform.position.x + Random.Range(-1f, 1f), transform.position.y + Random.Range(0,1f) + 0.5f, transform.position.z + Random.Range(-1f, 1f));
+    GameObject meat = Instantiate(part, spawnPosition, Quaternion.EulerRotation(Random.Range(0, 360), Random.Range(0, 360), Random.Range(0, 360)));
     meat.GetComponent<Rigidbody>().AddExplosionForce(partsForce, transform.position, partRadius, 5f);
   }
 }

@@ -299,8 +299,8 @@ public class EnemyController : MonoBehaviour
     {
         if (shotgunClips != null && shotgunClips.Length > 0)
         {
-            AudioClip hurtClip = shotgunClips[Random.Range(0, shotgunClips.Length)];
-            source.PlayOneShot(hurtClip);
+            AudioClip shotgunClip = shotgunClips[Random.Range(0, shotgunClips.Length)];
+            source.PlayOneShot(shotgunClip);
         }
         // The reload sound runs on its own timer from the start of the volley, not after the last
         // shot.
@@ -326,8 +326,8 @@ public class EnemyController : MonoBehaviour
         yield return new WaitForSeconds(reloadTime);
         if (reloadClips != null && reloadClips.Length > 0)
         {
-            AudioClip reloadclip = reloadClips[Random.Range(0, reloadClips.Length)];
-            source.PlayOneShot(reloadclip);
+            AudioClip reloadClip = reloadClips[Random.Range(0, reloadClips.Length)];
+            source.PlayOneShot(reloadClip);
         }
     }
 
@@ -335,8 +335,8 @@ public class EnemyController : MonoBehaviour
     {
         if(rangeClips != null & rangeClips.Length > 0)
         {
-            AudioClip hurtClip = rangeClips[Random.Range(0, rangeClips.Length)];
-            source.PlayOneShot(hurtClip);
+            AudioClip rangeClip = rangeClips[Random.Range(0, rangeClips.Length)];
+            source.PlayOneShot(rangeClip);
         }
 
         Quaternion spreadRotation = CalculateSpread(shootTransform.rotation, spread);
@@ -384,8 +384,8 @@ public class EnemyController : MonoBehaviour
     {
         if (impactClips != null && impactClips.Length > 0)
         {
-            AudioClip hurtClip = impactClips[Random.Range(0, impactClips.Length)];
-            source.PlayOneShot(hurtClip);
+            AudioClip impactClip = impactClips[Random.Range(0, impactClips.Length)];
+            source.PlayOneShot(impactClip);
         }
     }
 

@@ -187,11 +187,11 @@ public class Mech : EnemyAI
         source.volume = 0F;
         // The explosions run alongside base Death. They continue only while this object exists,
         // because a destroyed object's coroutines stop.
-        StartCoroutine(DeathExposions());
+        StartCoroutine(DeathExplosions());
         return base.Death();
     }
 
-    private IEnumerator DeathExposions()
+    private IEnumerator DeathExplosions()
     {
         // Smoke spawns at the exact position with a world-aligned rotation.
         Instantiate(smoke, transform.position, Quaternion.identity);

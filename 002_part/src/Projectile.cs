@@ -75,11 +75,11 @@ public class Projectile : MonoBehaviour
                     StartCoroutine(DestroyProjectile(true));   
                 }
 
-                Destructive dress;
-                if (hit.collider.TryGetComponent<Destructive>(out dress) && dress != damagedProp)
+                Destructive prop;
+                if (hit.collider.TryGetComponent<Destructive>(out prop) && prop != damagedProp)
                 {
-                   dress.TakeDamage(damage, 0);
-                   damagedProp = dress;
+                   prop.TakeDamage(damage, 0);
+                   damagedProp = prop;
                 }
             }
 
@@ -124,9 +124,9 @@ public class Projectile : MonoBehaviour
 
             else if(other.GetComponent<Destructive>()) //огонь-харт ситэмы
             {
-                Destructive dress;
-                other.TryGetComponent<Destructive>(out dress);
-                dress.TakeDamage(damage, 0);
+                Destructive prop;
+                other.TryGetComponent<Destructive>(out prop);
+                prop.TakeDamage(damage, 0);
                 StartCoroutine(DestroyProjectile(false));
             }
 
@@ -155,11 +155,11 @@ public class Projectile : MonoBehaviour
 
                 //стенки дыры и легкоуничтожаемые декорации
                 
-                Destructive dress;
+                Destructive prop;
                 // Every hit that reaches this block ends in a DestroyProjectile call from it.
-                if (other.TryGetComponent<Destructive>(out dress))
+                if (other.TryGetComponent<Destructive>(out prop))
                 {
-                    dress.TakeDamage(damage, 0); //если это не триггер
+                    prop.TakeDamage(damage, 0); //если это не триггер
                     StartCoroutine(DestroyProjectile(false));
                 }
                 else

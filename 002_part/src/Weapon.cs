@@ -458,43 +458,43 @@ public class Weapon : MonoBehaviour
 			bulletLeft = 0;
 			if (ammoType == _AmmoType.Bullets)
 			{
-				ammoSystem.ammoEqual(ammoUse, "Bullets");
+				ammoSystem.AmmoSubtract(ammoUse, "Bullets");
 				ShootSound();
 			}
 			
 			if (ammoType == _AmmoType.Shells)
 			{
-				ammoSystem.ammoEqual(ammoUse, "Shells");
+				ammoSystem.AmmoSubtract(ammoUse, "Shells");
 				ShootSound();
 			}
 			
 			if (ammoType == _AmmoType.Rockets)
             {
-                ammoSystem.ammoEqual(ammoUse, "Rockets");
+                ammoSystem.AmmoSubtract(ammoUse, "Rockets");
                 ShootSound();
             }
             
             if (ammoType == _AmmoType.Energy)
             {
-                ammoSystem.ammoEqual(ammoUse, "Energy");
+                ammoSystem.AmmoSubtract(ammoUse, "Energy");
                 ShootSound();
             }
             
             if (ammoType == _AmmoType.Plasma)
             {
-                ammoSystem.ammoEqual(ammoUse, "Plasma");
+                ammoSystem.AmmoSubtract(ammoUse, "Plasma");
                 ShootSound();
             }
             
             if (ammoType == _AmmoType.Fuel)
             {
-                ammoSystem.ammoEqual(ammoUse, "Fuel");
+                ammoSystem.AmmoSubtract(ammoUse, "Fuel");
                 ShootSound();
             }
             
             if (ammoType == _AmmoType.VoidEnergy)
             {
-                ammoSystem.ammoEqual(ammoUse, "Void");
+                ammoSystem.AmmoSubtract(ammoUse, "Void");
                 ShootSound();
             }
             
@@ -543,43 +543,43 @@ public class Weapon : MonoBehaviour
 			bulletLeft = 0;
 			if (ammoType == _AmmoType.Bullets)
 			{
-				ammoSystem.ammoEqual(ammoUse, "Bullets");
+				ammoSystem.AmmoSubtract(ammoUse, "Bullets");
 				ShootSound();
 			}
 			
 			if (ammoType == _AmmoType.Shells)
 			{
-				ammoSystem.ammoEqual(ammoUse, "Shells");
+				ammoSystem.AmmoSubtract(ammoUse, "Shells");
 				ShootSound();
 			}
 			
 			if (ammoType == _AmmoType.Rockets)
             {
-                ammoSystem.ammoEqual(ammoUse, "Rockets");
+                ammoSystem.AmmoSubtract(ammoUse, "Rockets");
                 ShootSound();
             }
             
             if (ammoType == _AmmoType.Energy)
             {
-                ammoSystem.ammoEqual(ammoUse, "Energy");
+                ammoSystem.AmmoSubtract(ammoUse, "Energy");
                 ShootSound();
             }
             
             if (ammoType == _AmmoType.Plasma)
             {
-                ammoSystem.ammoEqual(ammoUse, "Plasma");
+                ammoSystem.AmmoSubtract(ammoUse, "Plasma");
                 ShootSound();
             }
             
             if (ammoType == _AmmoType.Fuel)
             {
-                ammoSystem.ammoEqual(ammoUse, "Fuel");
+                ammoSystem.AmmoSubtract(ammoUse, "Fuel");
                 ShootSound();
             }
             
             if (ammoType == _AmmoType.VoidEnergy)
             {
-                ammoSystem.ammoEqual(ammoUse, "Void");
+                ammoSystem.AmmoSubtract(ammoUse, "Void");
                 ShootSound();
             }
 			if (ammoType == _AmmoType.None)
