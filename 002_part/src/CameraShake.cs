@@ -11,7 +11,7 @@ public class CameraShake : MonoBehaviour
         // Snaps the camera back to the origin every frame while no shake step is running.
         if (isShaked)
         {
-            this.transform.localPosition = new Vector3(0, 0, 0);
+            transform.localPosition = Vector3.zero;
 
         }
         
@@ -25,7 +25,7 @@ public class CameraShake : MonoBehaviour
     public IEnumerator Shake (float duration, float magnitude)
     {
 
-        Vector3 originalPos = new Vector3(0, 0, 0);
+        Vector3 originalPos = Vector3.zero;
 
         float elapsed = 0.0f;
 
@@ -43,6 +43,6 @@ public class CameraShake : MonoBehaviour
            yield return null;
         }
 
-        transform.localPosition = new Vector3(0, 0, 0);
+        transform.localPosition = Vector3.zero;
     }
 }

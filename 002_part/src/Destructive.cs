@@ -180,7 +180,7 @@ public class Destructive : MonoBehaviour
         if (hasDrop == true)
         {
             // Loot keeps the loot point's height and is shifted up to 0.1 in x and z.
-            GameObject loot = Instantiate(dropObject, new Vector3(lootPoint.position.x + Random.Range(-0.1f, 0.1f), lootPoint.position.y, lootPoint.position.z + Random.Range(-0.1f, 0.1f)), Quaternion.Euler(0, 0, 0));
+            GameObject loot = Instantiate(dropObject, new Vector3(lootPoint.position.x + Random.Range(-0.1f, 0.1f), lootPoint.position.y, lootPoint.position.z + Random.Range(-0.1f, 0.1f)), Quaternion.identity);
             if (fixRotation == true)
             {
                 // A PlayerController must be in the scene.
@@ -189,7 +189,7 @@ public class Destructive : MonoBehaviour
         }
         if (hasTwoDrop == true)
         {
-            GameObject loot = Instantiate(twoDropObject, new Vector3(lootPointTwo.position.x + Random.Range(-0.1f, 0.1f), lootPointTwo.position.y, lootPointTwo.position.z + Random.Range(-0.1f, 0.1f)), Quaternion.Euler(0, 0, 0));
+            GameObject loot = Instantiate(twoDropObject, new Vector3(lootPointTwo.position.x + Random.Range(-0.1f, 0.1f), lootPointTwo.position.y, lootPointTwo.position.z + Random.Range(-0.1f, 0.1f)), Quaternion.identity);
             if (fixRotation == true)
             {
                 loot.transform.LookAt(FindObjectOfType<PlayerController>().transform);
@@ -197,7 +197,7 @@ public class Destructive : MonoBehaviour
         }
         if (hasExplosion == true)
         {
-            GameObject explosion = Instantiate(explosionObject, transform.position, Quaternion.Euler(0, 0, 0));
+            GameObject explosion = Instantiate(explosionObject, transform.position, Quaternion.identity);
             if (fixRotation == true)
             {
                 explosion.transform.LookAt(FindObjectOfType<PlayerController>().transform);

@@ -18,7 +18,7 @@ public class Drone: EnemyAI
         base.Attack();
         yield return new WaitForSeconds(attackPreDelay);
         // Re-checked before each shot so hurt or death cancels remaining shots.
-        if (isHurt == false && isDeath == false && isDeath == false)
+        if (isHurt == false && isDeath == false)
         {
             animator.SetBool("Attack", true);
             if(attackClips.Length > 0)
@@ -29,7 +29,7 @@ public class Drone: EnemyAI
             Instantiate(bullet, shootPoint.transform.position, sightRaycastObject.transform.rotation);
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
-        if (isHurt == false && isDeath == false && isDeath == false)
+        if (isHurt == false && isDeath == false)
         {
             animator.SetBool("Attack", true);
             if(attackClips.Length > 0)

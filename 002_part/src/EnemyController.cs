@@ -63,7 +63,7 @@ public class EnemyController : MonoBehaviour
     [SerializeField] private float explosionSpawnCount = 1;
     [SerializeField] private float explosionSpawnRadius = 0.5f;
     [SerializeField] private float explosionSpawnDelay = 0.5f;
-    [SerializeField] private Vector3 explosionSpawnOffset = new Vector3(0, 1, 0);
+    [SerializeField] private Vector3 explosionSpawnOffset = Vector3.up;
 
     [Header("Sound")]
     [SerializeField] public AudioClip[] hurtClips;
@@ -153,16 +153,14 @@ public class EnemyController : MonoBehaviour
             bossBar.bossText.enabled = true;
             bossBar.bossBarBack.enabled = true;
 
-            string key = "Bosses";
-            string entry = bossNameKey;
-            string text = LocalizationSettings.StringDatabase.GetTable(key).GetEntry(entry).GetLocalizedString();
+            string text = LocalizationSettings.StringDatabase.GetTable("Bosses").GetEntry(bossNameKey).GetLocalizedString();
 
 
             bossBar.bossText.text = text ?? string.Empty;
 
 
             // 25 of 100 health gives a 0.25 fill.
-            bossBar.bossBar.fillAmount = (float)currentHealth / maxHealth;
+            bossBar.bossBar.fillAmount = currentHealth / maxHealth;
         }
 
         if (isBoss && isChased)
@@ -171,15 +169,13 @@ public class EnemyController : MonoBehaviour
             bossBar.bossText.enabled = true;
             bossBar.bossBarBack.enabled = true;
 
-            string key = "Bosses";
-            string entry = bossNameKey;
-            string text = LocalizationSettings.StringDatabase.GetTable(key).GetEntry(entry).GetLocalizedString();
+            string text = LocalizationSettings.StringDatabase.GetTable("Bosses").GetEntry(bossNameKey).GetLocalizedString();
 
 
             bossBar.bossText.text = text ?? string.Empty;
 
 
-            bossBar.bossBar.fillAmount = (float)currentHealth / maxHealth;
+            bossBar.bossBar.fillAmount = currentHealth / maxHealth;
         }
     }
     public void ChangeStateToChase()
@@ -431,7 +427,7 @@ public class EnemyController : MonoBehaviour
         {
             // Each explosion lands in a cube of side twice explosionSpawnRadius around the enemy,
             // raised by explosionSpawnOffset. The next one follows after explosionSpawnDelay.
-            GameObject explosion = Instantiate(explosionObject, transform.position + CalculateRandomExplosionPosition() + explosionSpawnOffset, Quaternion.identity);
+            Instantiate(explosionObject, transform.position + CalculateRandomExplosionPosition() + explosionSpawnOffset, Quaternion.identity);
             yield return new WaitForSeconds(explosionSpawnDelay);
         }
     }

@@ -6,7 +6,7 @@ public class FenceMover : MonoBehaviour
     [SerializeField] public float speed;
     private float startingPos;
 
-    [SerializeField] private Vector3 moveDirection = new Vector3 (0, 0, 1);
+    [SerializeField] private Vector3 moveDirection = Vector3.forward;
 
     //На каком расстояннии пройдет платформа
     [SerializeField] private float distance;
@@ -43,10 +43,9 @@ public class FenceMover : MonoBehaviour
     {
         if (readyToMove == true)
         {
-            Vector3 movement = moveDirection;
             // In FixedUpdate Time.deltaTime equals the fixed step, so speed is in units per
             // second.
-            transform.position = transform.position + movement * Time.deltaTime * speed;
+            transform.position = transform.position + moveDirection * Time.deltaTime * speed;
 
             // This counts physics ticks, not distance: the fence stops after stoppingDistance * 60
             // ticks, 1.2 s per unit at a 0.02 s step.

@@ -24,10 +24,9 @@ public class Flamer : EnemyAI
         // skip in the same frame.
         yield return new WaitForSeconds(attackPreDelay);
         // шаг 1 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
-            // Only null is checked, so an assigned attackClips array must hold at least one clip.
             if (attackClips.Length > 0)
             {
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
@@ -40,7 +39,7 @@ public class Flamer : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 2 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -53,7 +52,7 @@ public class Flamer : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 3 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -66,7 +65,7 @@ public class Flamer : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 4 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -79,7 +78,7 @@ public class Flamer : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 5 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -92,7 +91,7 @@ public class Flamer : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 6 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -105,7 +104,7 @@ public class Flamer : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 7 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -118,7 +117,7 @@ public class Flamer : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 8 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -131,7 +130,7 @@ public class Flamer : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 9 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)

@@ -20,7 +20,7 @@ public class Ghost : EnemyAI
         // isAttack clears, e.g. 0.4 + 2 × 0.3 + 1 = 2 s.
         yield return new WaitForSeconds(attackPreDelay);
         // шаг 1 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -33,7 +33,7 @@ public class Ghost : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 2 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             // The Attack flag set in step 1 stays on through this step. If step 1 was skipped,
             // this step skips too, because no time passes between the two checks.

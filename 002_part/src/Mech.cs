@@ -28,7 +28,7 @@ public class Mech : EnemyAI
         // interruption ends the burst in the same frame.
         yield return new WaitForSeconds(attackPreDelay);
         // шаг 1 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -44,7 +44,7 @@ public class Mech : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 2 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -57,7 +57,7 @@ public class Mech : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 3 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -70,7 +70,7 @@ public class Mech : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 4 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -83,7 +83,7 @@ public class Mech : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 5 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -96,7 +96,7 @@ public class Mech : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 6 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -109,7 +109,7 @@ public class Mech : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 7 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -122,7 +122,7 @@ public class Mech : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 8 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -135,7 +135,7 @@ public class Mech : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 9 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -148,7 +148,7 @@ public class Mech : EnemyAI
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // шаг 10 стрельба
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)

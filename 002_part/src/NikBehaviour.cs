@@ -88,7 +88,6 @@ public class NikBehaviour : MonoBehaviour
 			// while nothing yields to the engine.
 			while (e.MoveNext())
 			{
-				var val = e.Current;
 				platform.Update();
 				if (steam == null)
 				{
@@ -111,8 +110,7 @@ public class NikBehaviour : MonoBehaviour
 
 	private void Update()
 	{
-		int fr = Time.frameCount;
-		frameCount = fr;
+		frameCount = Time.frameCount;
 		
 		platform?.Update();
 	}

@@ -18,7 +18,7 @@ public class Officer : EnemyAI
         // State is checked after the delay, so getting hurt or dying during the wind-up cancels
         // the shot.
         yield return new WaitForSeconds(attackPreDelay);
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -28,7 +28,7 @@ public class Officer : EnemyAI
             }
             // The projectile takes the sight object's rotation, so its own script must handle
             // travel and damage.
-            GameObject spawnRocket = Instantiate(bullet, sightRaycastObject.transform.position, sightRaycastObject.transform.rotation);
+            Instantiate(bullet, sightRaycastObject.transform.position, sightRaycastObject.transform.rotation);
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         animator.SetBool("Attack", false);

@@ -189,8 +189,7 @@ public class Pickup : MonoBehaviour
 
                 // Easy doubles healing, normal and hard leave it unchanged, and any other
                 // difficulty halves it. With healthCount 25: easy heals 50, hard 25, and the
-                // lowest setting 13, since RoundToInt(12.5) rounds to the even value 12...
-                // RoundToInt uses banker's rounding, so 12.5 becomes 12.
+                // lowest setting 12, since RoundToInt(12.5) rounds to the even value.
                 float multiplier = 1;
                 if (Difficulty.instance.currentDifficulty == DifficultyType.easy)
                 {

@@ -31,7 +31,7 @@ public class RangedSoldier : EnemyAI
         yield return new WaitForSeconds(attackPreDelay);
         // Each shot re-checks state, so being hurt or killed mid-burst stops the remaining shots,
         // but the code after them still runs.
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -39,10 +39,10 @@ public class RangedSoldier : EnemyAI
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
             }
-            GameObject spawnRocket = Instantiate(bullet, sightRaycastObject.transform.position, sightRaycastObject.transform.rotation);
+            Instantiate(bullet, sightRaycastObject.transform.position, sightRaycastObject.transform.rotation);
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -50,10 +50,10 @@ public class RangedSoldier : EnemyAI
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
             }
-            GameObject spawnRocket10 = Instantiate(bullet, sightRaycastObject.transform.position, sightRaycastObject.transform.rotation);
+            Instantiate(bullet, sightRaycastObject.transform.position, sightRaycastObject.transform.rotation);
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
-        if (!isHurt && !isDeath && !isDeath)
+        if (!isHurt && !isDeath)
         {
             animator.SetBool("Attack", true);
             if (attackClips.Length > 0)
@@ -61,7 +61,7 @@ public class RangedSoldier : EnemyAI
                 AudioClip clip = attackClips[Random.Range(0, attackClips.Length)];
                 source.PlayOneShot(clip);
             }
-            GameObject spawnRocket100 = Instantiate(bullet, sightRaycastObject.transform.position, sightRaycastObject.transform.rotation);
+            Instantiate(bullet, sightRaycastObject.transform.position, sightRaycastObject.transform.rotation);
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         // The animation bool is cleared once after the whole burst, not between shots.

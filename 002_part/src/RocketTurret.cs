@@ -46,7 +46,7 @@ public class RocketTurret : EnemyAI
 
             // Spawn position comes from the shoot point, but every rocket takes the sight object's
             // rotation, so all four fly parallel.
-            GameObject spawnRocket = Instantiate(bullet, shootPoint.transform.position, sightRaycastObject.transform.rotation);
+            Instantiate(bullet, shootPoint.transform.position, sightRaycastObject.transform.rotation);
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
          if (!isHurt && !isDeath && !isDead)
@@ -58,7 +58,7 @@ public class RocketTurret : EnemyAI
                 source.PlayOneShot(clip);
             }
 
-            GameObject spawnRocket2 = Instantiate(bullet2, shootPoint2.transform.position, sightRaycastObject.transform.rotation);
+            Instantiate(bullet2, shootPoint2.transform.position, sightRaycastObject.transform.rotation);
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
          if (!isHurt && !isDeath && !isDead)
@@ -70,7 +70,7 @@ public class RocketTurret : EnemyAI
                 source.PlayOneShot(clip);
             }
 
-            GameObject spawnRocket3 = Instantiate(bullet3, shootPoint3.transform.position, sightRaycastObject.transform.rotation);
+            Instantiate(bullet3, shootPoint3.transform.position, sightRaycastObject.transform.rotation);
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
          if (!isHurt && !isDeath && !isDead)
@@ -82,7 +82,7 @@ public class RocketTurret : EnemyAI
                 source.PlayOneShot(clip);
             }
 
-            GameObject spawnRocket4 = Instantiate(bullet4, shootPoint4.transform.position, sightRaycastObject.transform.rotation);
+            Instantiate(bullet4, shootPoint4.transform.position, sightRaycastObject.transform.rotation);
             yield return new WaitForSeconds(timeBeetwenAttack);
         }
         

@@ -375,27 +375,19 @@ public class Weapon : MonoBehaviour
 			// Check if the ray hits an enemy
 			if (rayHit.collider.GetComponent<Enemy>() != null && (rayHit.collider.GetComponent<Door>() == null))
 			{
-				GameObject obj2;
-				obj2 = Instantiate(bloodImpactEffect, rayHit.point, Quaternion.identity);
+				Instantiate(bloodImpactEffect, rayHit.point, Quaternion.identity);
 				
 				// Damaging enemies
 				if (rayHit.collider.GetComponent<Enemy>().isDeath == false)
 				{
 					rayHit.collider.gameObject.GetComponent<Enemy>().Hurt(damage);
 				}
-				
-				// Set the position of the impact effect to match the position of the enemy's collider
-				obj2.transform.position = rayHit.point;
 			}
 			else if (rayHit.collider.GetComponent<Destructive>() != null)
 			{
 				rayHit.collider.GetComponent<Destructive>().TakeDamageSimple(damage);
 				// Spawn the impact effect
-				GameObject obj2;
-				obj2 = Instantiate(impactEffect, rayHit.point, Quaternion.identity);
-				
-				// Set the position of the impact effect to match the point where the ray hit the collider
-				obj2.transform.position = rayHit.point;
+				Instantiate(impactEffect, rayHit.point, Quaternion.identity);
 			}
 			else
 			{
@@ -406,15 +398,12 @@ public class Weapon : MonoBehaviour
 					enemy.TakeDamage(damage);
 					if (enemy.hasBlood)
 					{
-						GameObject obj2 = Instantiate(bloodImpactEffect, rayHit.point, Quaternion.identity);
+						Instantiate(bloodImpactEffect, rayHit.point, Quaternion.identity);
 						Instantiate(bloodSplash, rayHit.point, Quaternion.LookRotation(rayHit.normal));
-						
-						obj2.transform.position = rayHit.point;
 					}
 					else
 					{
-						GameObject obj3 = Instantiate(impactEffect, rayHit.point, Quaternion.identity);
-						obj3.transform.position = rayHit.point;
+						Instantiate(impactEffect, rayHit.point, Quaternion.identity);
 					}
 				}
 				else if (rayHit.collider.TryGetComponent(out EnemyAI enemyAI))
@@ -424,11 +413,9 @@ public class Weapon : MonoBehaviour
 				}
 				else
 				{
-					GameObject obj = Instantiate(impactEffect, rayHit.point, Quaternion.identity);
+					Instantiate(impactEffect, rayHit.point, Quaternion.identity);
 					Instantiate(bulletHole, rayHit.point, Quaternion.LookRotation(rayHit.normal))
 						.transform.parent = rayHit.collider.transform;
-								
-					obj.transform.position = rayHit.point;
 				}
 			}
 			if (hasTracer)

@@ -64,8 +64,7 @@ public class YOU : EnemyAI
         float x = Random.Range(-spread.x, spread.x);
         float y = Random.Range(-spread.y, spread.y);
         float z = Random.Range(-spread.z, spread.z);
-        Vector3 direction = new Vector3(x, y, z);
-        return direction;
+        return new Vector3(x, y, z);
     }
     private IEnumerator AttackStable()
     {
